@@ -1,0 +1,1158 @@
+using Stimulsoft.Report;
+using Stimulsoft.Report.Dictionary;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+
+namespace ssclib
+{
+    public class SourceParams
+    {
+        public string SourceName;
+        public byte SourceType;
+        public DateTime TimeFrom;
+        public DateTime TimeTo;
+        public Int64 Interval;
+        public Int64 MsgGroupId;
+        public byte MsgFilter;
+        public string MsgFindText;
+
+        public void Save(ref tcpclient client)
+        {
+            client.Write(TimeFrom);
+            client.Write(TimeTo);
+            switch (SourceType)
+            {
+                case 1:
+                    client.Write(Interval);
+                    break;
+                	
+				case 2:
+					client.Write(MsgGroupId);
+					client.Write(MsgFilter);
+					client.Write(MsgFindText);
+                	break;
+            }
+        }
+    }
+    public class VarParams
+    {
+        public byte VarType;
+        public string VarName;
+        public string Value;
+        public DateTime ValueDT;
+    }
+
+    public class source
+    {
+        #pragma warning disable 0169, 0219
+        public report Owner;
+        public string SourceName;
+        public string BeginName;
+        public string EndName;
+        public string IntervalName;
+        public int Layer;
+        public int Combine;
+        public byte Filter;
+        public Int64 FilterVarID;
+        public Int64 MsgGroupID;
+        public int MsgType;
+        public int Deviation;
+        public byte Periodic;
+        public byte EmptyRows;
+        public List<link> LinkList;
+        public DataSet SourceData;
+        public DataTable SourceTable;
+        public DataTable QualityTable;
+
+        public source(
+			report AOwner,
+			string ASourceName,
+			string ABegin,
+			string AEnd,
+			string AInterval,
+			int ALayer,
+			byte AType,
+			int ACombine,
+			Int64 AMsgGroupID,
+			int AMsgType
+		)
+		{
+			Owner = AOwner;
+			SourceName = ASourceName;
+			BeginName = ABegin;
+			EndName = AEnd;
+			IntervalName = AInterval;
+			Layer = ALayer;
+			Periodic = AType;
+			Combine = ACombine;
+			Deviation = -1;
+			EmptyRows = 0;
+			LinkList = new List<link>(16);
+			Filter = 0;
+			FilterVarID = -1;
+			MsgGroupID = AMsgGroupID;
+			MsgType = AMsgType;
+		}
+
+        public void SynchronizeTables()
+        {
+            StiDataSource S = GetStiDataSource();
+			if (S == null) return;
+            if (SourceTable.Columns.Count <= 0) return;
+			for (int i = 0; i < SourceTable.Columns.Count;)
+            {
+				DataColumn C = SourceTable.Columns[i];
+				if (S.Columns[C.ColumnName] == null)
+				    SourceTable.Columns.Remove(C);
+				else
+				    i++;
+			}
+        }
+
+        public bool Rename(string ANewName)
+        {
+            if (ANewName == SourceName) return true;
+            if (Owner == null) return false;
+            StiDataSource source = GetStiDataSource();
+            if (source == null) return false;
+            try
+            {
+                Stimulsoft.Report.Dictionary.StiData data = Owner.Report.Dictionary.DataStore["Simple-Scada Base." + SourceName];
+                if (data != null)
+                {
+                    data.Alias = "Simple-Scada Base";
+                    data.Name = "Simple-Scada Base." + ANewName;
+                }
+                (source as StiDataStoreSource).NameInSource = "Simple-Scada Base." + ANewName;
+                source.Name = ANewName;
+                source.Alias = ANewName;
+                SourceTable.TableName = ANewName;
+                SourceData.DataSetName = ANewName;
+                SourceName = ANewName;
+                Owner.Report.Dictionary.Synchronize();
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        public link AddLink(long AProjectVarID, string AColumnName, bool ADynamic)
+        {
+            link link1 = new link(Owner, AProjectVarID, AColumnName, ADynamic);
+            LinkList.Add(link1);
+            return link1;
+        }
+
+        public link AddLink(variable AProjectVar, string AColumnName, bool ADynamic)
+        {
+            link link1 = new link(Owner, AProjectVar, AColumnName, ADynamic);
+            LinkList.Add(link1);
+            return link1;
+        }
+
+        public void AddLink(ref link ALink)
+        {
+            LinkList.Add(ALink);
+        }
+
+        public link FindLink(ref link ALink)
+        {
+            int num = 0;
+            link link;
+            while (true)
+            {
+                if (num < LinkList.Count)
+                {
+                    link link1 = LinkList[num];
+                    if (link1 != ALink)
+                    {
+                        num++;
+                        continue;
+                    }
+                    link = link1;
+                    break;
+                }
+                link = null;
+                break;
+            }
+            return link;
+        }
+
+        public void DeleteLink(ref link ALink)
+        {
+            int num = 0;
+            while (num < LinkList.Count)
+            {
+                link link1 = LinkList[num];
+                if (link1 != ALink)
+                {
+                    num++;
+                    continue;
+                }
+                LinkList.Remove(link1);
+                break;
+            }
+        }
+
+        public void DeleteBadLinks()
+        {
+            StiDataSource sti = GetStiDataSource();
+            if (sti == null)
+            {
+                LinkList.Clear();
+            }
+            else
+            {
+                var i = 0;
+                while (i < LinkList.Count)
+                {
+                    link link1 = LinkList[i];
+                    if (sti.Columns[link1.ReportVarName] != null)
+                        i++;
+                    else
+                        LinkList.RemoveAt(i);
+                }
+            }
+        }
+
+        public link FindLinkByColumnName(string AColumnName)
+        {
+            link link1;
+            if (LinkList.Count > 0)
+            {
+                var i = 0;
+                while (true)
+                {
+                    if (i < LinkList.Count)
+                    {
+                        if (string.Compare(LinkList[i].ReportVarName, AColumnName, true) != 0)
+                        {
+                            i++;
+                            continue;
+                        }
+                        link1 = LinkList[i];
+                        break;
+                    }
+                    link1 = null;
+                    break;
+                }
+            }
+            else
+            {
+                link1 = null;
+            }
+            return link1;
+        }
+
+        public StiDataSource GetStiDataSource()
+        {
+            return Owner.Report.DataSources[SourceName];
+        }
+
+        public SourceParams FindSourceParams(List<SourceParams> paramsList)
+		{
+			if (paramsList == null)
+				return null;
+
+			string s = SourceName.ToLower().Trim();
+			for (int i = 0; i < paramsList.Count; i++)
+			{
+				if (paramsList[i].SourceName.ToLower().Trim() == s && paramsList[i].SourceType == Periodic)
+					return paramsList[i];
+			}
+			return null;
+		}
+
+        public void GetQuery(ref tcpclient AClient, List<SourceParams> paramsList)
+        {
+            StiDataSource source = GetStiDataSource();
+            if (source == null)
+            {
+                common_var.Log.WriteStr(SourceName + " | " + common_var.Lang.Str(common_const.phSourceNotFoundInReport), false);
+            }
+            else
+            {
+                AClient.Write(SourceName);
+                AClient.Write(BeginName);
+                AClient.Write(EndName);
+                AClient.Write(IntervalName);
+                AClient.Write(Layer);
+                AClient.Write(Periodic);
+                AClient.Write(Filter);
+                AClient.Write(FilterVarID);
+                AClient.Write(MsgGroupID);
+                AClient.Write(MsgType);
+
+                var paramsToApply = FindSourceParams(paramsList);
+                AClient.Write(paramsToApply != null);
+                paramsToApply?.Save(ref AClient);
+
+                AClient.Write(source.Columns.Count);
+                int num2 = 0;
+                for (int i = 0; i < source.Columns.Count; i++)
+                {
+                    StiDataColumn column = source.Columns[i];
+                    link link2 = FindLinkByColumnName(column.Name);
+                    AClient.Write(link2 != null);
+                    if (link2 != null)
+                    {
+                        link2.GetQueryColumn(num2, ref AClient);
+                    }
+                    else
+                    {
+                        AClient.Write(column.Name);
+                    }
+                    if (!(column is StiCalcDataColumn))
+                    {
+                        num2++;
+                    }
+                }
+            }
+        }
+
+        public void FillTableByTime(ref source ASource, DateTime AFrom, DateTime ATo, Int64 AInterval)
+        {
+            DateTime from = AFrom;
+            if (from > DateTime.Now)
+            {
+                from = DateTime.Now;
+                common_var.Log.WriteStr(ASource.SourceName + " | " + common_var.Lang.Str(common_const.phStartTimeCannotBeGreater), false);
+            }
+            if (ATo > DateTime.Now)
+            {
+                ATo = DateTime.Now;
+                common_var.Log.WriteStr(ASource.SourceName + " | " + common_var.Lang.Str(common_const.phEndTimeCannotBeGreater), false);
+            }
+            TimeSpan span = ATo - from;
+            double totalSeconds = span.TotalSeconds;
+            double totalDays = span.TotalDays;
+            string str = $"{from:dd.MM.yyy HH:mm:ss.fff}";
+            string str2 = $"{ATo:dd.MM.yyy HH:mm:ss.fff}";
+            if ((totalSeconds < 10.0) || (totalDays > 3650.0))
+            {
+                common_var.Log.WriteStr(ASource.SourceName + " | " + common_var.Lang.Str(common_const.phTimeRangeTooSmall) + ": " + totalSeconds.ToString() + " " + common_var.Lang.Str(common_const.phSecFrom) + " " + str + " " + common_var.Lang.Str(common_const.phTo) + " " + str2, false);
+            }
+            else
+            {
+                SourceTable.Clear();
+                int index = common_var.FindTimeColumnIndex(SourceTable, "Время", true);
+                if (index == -1)
+                {
+                    common_var.Log.WriteStr(ASource.SourceName + " | " + common_var.Lang.Str(common_const.phTimestampColumnNotFoundInSource), false);
+                    SourceTable.AcceptChanges();
+                }
+                else
+                {
+                    for (DateTime time2 = from; time2 < ATo;)
+                    {
+                        DataRow row = SourceTable.NewRow();
+                        SourceTable.Rows.Add(row);
+                        if (AInterval != -1L)
+                        {
+                            time2 = time2.AddSeconds((double)AInterval);
+                            row[index] = time2;
+                        }
+                        else
+                        {
+                            DateTime time3 = time2.AddMonths(1);
+                            TimeSpan span2 = new DateTime(time3.Year, time3.Month, 1) - time2;
+                            time2 = time2.AddMilliseconds(span2.TotalMilliseconds);
+                            DateTime time4 = time2.AddMilliseconds(-1.0);
+                            if ((time4.Month == from.Month) && (time4.Year == from.Year))
+                            {
+                                row[index] = from;
+                            }
+                            else if (time4 > ATo)
+                            {
+                                row[index] = ATo;
+                            }
+                            else
+                            {
+                                row[index] = time4;
+                            }
+                        }
+                    }
+                    SourceTable.AcceptChanges();
+                    common_var.Log.WriteStr(ASource.SourceName + " | " + common_var.Lang.Str(common_const.phSplitIntoLines) + " " + str + " " + common_var.Lang.Str(common_const.phTo) + " " + str2 + ". " + common_var.Lang.Str(common_const.phInterval) + ": " + AInterval.ToString() + " " + common_var.Lang.Str(common_const.phSecTotalLines) + ": " + SourceTable.Rows.Count.ToString(), false);
+                }
+            }
+        }
+
+        public void DeleteOutdated(DateTime AFrom, bool APeriodic)
+        {
+            if (SourceTable.Rows.Count != 0)
+            {
+                if (SourceTable.Columns.Count >= 1)
+                {
+                    int index = common_var.FindTimeColumnIndex(SourceTable, "Время", true);
+                    if (index != -1)
+                    {
+                        if (SourceTable.Columns[index].DataType == typeof(DateTime))
+                        {
+                            int i = 0;
+                            while (i < SourceTable.Rows.Count)
+                            {
+                                DataRow row = SourceTable.Rows[i];
+                                DateTime time = (DateTime)row[index];
+                                if (APeriodic)
+                                {
+                                    if (time > AFrom) break;
+                                    SourceTable.Rows.Remove(row);
+                                }
+                                else
+                                {
+                                    if (time >= AFrom) break;
+                                    SourceTable.Rows.Remove(row);
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        private void DeleteInactive()
+        {
+            if (SourceTable.Rows.Count != 0)
+            {
+                if (SourceTable.Columns.Count > 1)
+                {
+                    int index = common_var.FindTimeColumnIndex(SourceTable, "Время", true);
+                    if (index == -1)
+                    {
+                        common_var.Log.WriteStr(common_var.Lang.Str(common_const.phTimestampColumnWasNotFoundInactiveRows), false);
+                    }
+                    else
+                    {
+                        var num2 = 0;
+                        bool[] flagArray = new bool[SourceTable.Columns.Count];
+                        for (int j = 0; j < SourceTable.Columns.Count; j++)
+                        {
+                            DataColumn column = SourceTable.Columns[j];
+                            link link = FindLinkByColumnName(column.ColumnName);
+                            if (link == null)
+                            {
+                                flagArray[j] = false;
+                                num2++;
+                            }
+                            else
+                            {
+                                flagArray[j] = link.Active;
+                                if (link.Active)
+                                {
+                                    num2++;
+                                }
+                            }
+                        }
+                        if (num2 != SourceTable.Columns.Count)
+                        {
+                            DataRow row = SourceTable.NewRow();
+                            for (int j = 0; j < SourceTable.Columns.Count; j++)
+                            {
+                                if (j != index)
+                                {
+                                    row[j] = SourceTable.Rows[0][j];
+                                }
+                            }
+                            var i = 0;
+                            while (i < SourceTable.Rows.Count)
+                            {
+                                string str2;
+                                bool flag = true;
+                                DataRow row2 = SourceTable.Rows[i];
+                                for (int j = 0; j < SourceTable.Columns.Count; j++)
+                                {
+                                    if ((j != index) && flagArray[j])
+                                    {
+                                        string str = row[j].ToString();
+                                        str2 = row2[j].ToString();
+                                        if (str != str2)
+                                        {
+                                            flag = false;
+                                            row[j] = row2[j];
+                                        }
+                                    }
+                                }
+                                if (flag)
+                                {
+                                    SourceTable.Rows.Remove(row2);
+                                }
+                                else
+                                {
+                                    i++;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        public void MakeTableByChange(DateTime AFrom)
+        {
+            if (SourceTable.Rows.Count != 0)
+            {
+                if (SourceTable.Columns.Count > 1)
+                {
+                    int index = common_var.FindTimeColumnIndex(SourceTable, "Время", true);
+                    if (index != -1)
+                    {
+                        if (SourceTable.Columns[index].DataType == typeof(DateTime))
+                        {
+                            DateTime[] timeArray = new DateTime[SourceTable.Columns.Count];
+                            for (int j = 0; j < SourceTable.Columns.Count; j++)
+                            {
+                                timeArray[j] = DateTime.MinValue;
+                            }
+                            DataRow row = SourceTable.NewRow();
+                            for (int j = 0; j < SourceTable.Columns.Count; j++)
+                            {
+                                if (j != index)
+                                {
+                                    row[j] = SourceTable.Rows[0][j];
+                                }
+                            }
+                            for (int i = 0; i < SourceTable.Rows.Count; i++)
+                            {
+                                DataRow row2 = SourceTable.Rows[i];
+                                for (int j = 0; j < SourceTable.Columns.Count; j++)
+                                {
+                                    if (j != index)
+                                    {
+                                        if (row2[j] == DBNull.Value)
+                                        {
+                                            row2[j] = row[j];
+                                        }
+                                        else
+                                        {
+                                            row[j] = row2[j];
+                                            timeArray[j] = (DateTime)row2[index];
+                                        }
+                                    }
+                                }
+                            }
+                            DeleteOutdated(AFrom, false);
+                            DeleteInactive();
+                        }
+                    }
+                }
+            }
+        }
+
+        public void ClearEmptyRows(ref source ASource, byte ATrimType)
+        {
+            if (ATrimType != 1)
+            {
+                if (SourceTable.Columns.Count != 1)
+                {
+                    if (SourceTable.Rows.Count > 0)
+                    {
+                        string str = "";
+                        var num2 = 0;
+                        if (ATrimType == 2)
+                        {
+                            str = "(" + common_var.Lang.Str(common_const.phAll).ToLower() + ")";
+                            for (int i = 0; i < SourceTable.Rows.Count; i++)
+                            {
+                                DataRow row = SourceTable.Rows[i];
+                                if (row.RowState == DataRowState.Unchanged)
+                                {
+                                    row.Delete();
+                                    num2++;
+                                }
+                            }
+                        }
+                        else if (ATrimType == 0)
+                        {
+                            str = "(" + common_var.Lang.Str(common_const.phAtTheEdges).ToLower() + ")";
+                            for (int i = 0; i < SourceTable.Rows.Count; i++)
+                            {
+                                DataRow row2 = SourceTable.Rows[i];
+                                if (row2.RowState != DataRowState.Unchanged) break;
+                                row2.Delete();
+                                num2++;
+                            }
+                            for (int i = SourceTable.Rows.Count - 1; i > 0; i--)
+                            {
+                                DataRow row3 = SourceTable.Rows[i];
+                                if (row3.RowState != DataRowState.Unchanged) break;
+                                row3.Delete();
+                                num2++;
+                            }
+                        }
+                        SourceTable.AcceptChanges();
+                        common_var.Log.WriteStr(ASource.SourceName + " | " + common_var.Lang.Str(common_const.phDeletedBlankLines) + " " + str + ". " + common_var.Lang.Str(common_const.phRemoved) + ": " + num2.ToString() + " " + common_var.Lang.Str(common_const.phLinesLeft) + " " + SourceTable.Rows.Count.ToString(), false);
+                    }
+                }
+            }
+        }
+
+        public void Save(ref BinaryWriter AWriter)
+        {
+            common_var.WriteStr(ref AWriter, SourceName);
+            common_var.WriteStr(ref AWriter, BeginName);
+            common_var.WriteStr(ref AWriter, EndName);
+            common_var.WriteStr(ref AWriter, IntervalName);
+            AWriter.Write(Layer);
+            AWriter.Write(Periodic);
+            AWriter.Write(Deviation);
+            AWriter.Write(Combine);
+            AWriter.Write(Filter);
+            AWriter.Write(FilterVarID);
+            AWriter.Write(MsgGroupID);
+            AWriter.Write(MsgType);
+            AWriter.Write(EmptyRows);
+            AWriter.Write(SourceTable.Columns.Count);
+            for (int i = 0; i < SourceTable.Columns.Count; i++)
+            {
+                DataColumn column = SourceTable.Columns[i];
+                object obj2 = column.ExtendedProperties["linkCode"];
+                string text = "";
+                if (obj2 != null)
+                {
+                    text = obj2.ToString();
+                }
+                common_var.WriteStr(ref AWriter, column.ColumnName);
+                common_var.WriteStr(ref AWriter, text);
+            }
+            int count = LinkList.Count;
+            AWriter.Write(count);
+            for (int i = 0; i < count; i++)
+            {
+                LinkList[i].Save(ref AWriter);
+            }
+        }
+
+        public bool Load(ref BinaryReader AReader)
+        {
+            SourceName = common_var.ReadStr(ref AReader);
+            BeginName = common_var.ReadStr(ref AReader);
+            EndName = common_var.ReadStr(ref AReader);
+            IntervalName = common_var.ReadStr(ref AReader);
+            Layer = AReader.ReadInt32();
+            Periodic = AReader.ReadByte();
+            if (common_var.currentSummary > 2200005)
+            {
+                Deviation = AReader.ReadInt32();
+                if (common_var.currentSummary > 2305003)
+                {
+                    Combine = AReader.ReadInt32();
+                    Filter = AReader.ReadByte();
+                    FilterVarID = AReader.ReadInt64();
+                }
+                if (common_var.currentSummary > 2603004)
+                {
+                    MsgGroupID = AReader.ReadInt64();
+                    MsgType = AReader.ReadInt32();
+                }
+                EmptyRows = AReader.ReadByte();
+            }
+            StiDataSource sti = Owner.Report.DataSources[SourceName];
+            if (sti == null)
+            {
+                return false;
+            }
+            SourceData = new DataSet(sti.Name);
+            SourceTable = new DataTable(sti.Name);
+            for (int i = 0; i < sti.Columns.Count; i++)
+            {
+                StiDataColumn column = sti.Columns[i];
+                if (!(column is StiCalcDataColumn))
+                {
+                    Type type = Nullable.GetUnderlyingType(column.Type);
+                    if (type == null)
+                    {
+                        type = column.Type;
+                    }
+                    DataColumn column2 = new DataColumn(column.Name, type);
+                    SourceTable.Columns.Add(column2);
+                }
+            }
+            if (common_var.currentSummary > 2603004)
+            {
+                int num2 = AReader.ReadInt32();
+                for (int j = 0; j < num2; j++)
+                {
+                    string text = common_var.ReadStr(ref AReader);
+                    string text2 = common_var.ReadStr(ref AReader);
+                    DataColumn column3 = SourceTable.Columns[text];
+                    if ((column3 != null) && ((text2 != "") && (column3.ExtendedProperties["linkCode"] == null)))
+                    {
+                        column3.ExtendedProperties.Add("linkCode", text2);
+                    }
+                }
+            }
+            SourceData.Tables.Add(SourceTable);
+            int num4 = AReader.ReadInt32();
+            for (int i = 0; i < num4; i++)
+            {
+                link link = new link(Owner, -1L, "", false);
+                link.Load(ref AReader);
+                int columnIndex = sti.GetColumnIndex(link.ReportVarName);
+                if ((link.ProjectVarID != -1) && (columnIndex != -1))
+                {
+                    AddLink(ref link);
+                }
+            }
+            if (common_var.currentSummary <= 2603004)
+            {
+                DataColumn column4 = common_var.FindTimeColumn(SourceTable, "Время", true);
+                if ((column4 != null) && !column4.ExtendedProperties.ContainsKey("linkCode"))
+                {
+                    column4.ExtendedProperties.Add("linkCode", "colTimestamp");
+                }
+            }
+            return true;
+        }
+    }
+
+    public class variable
+    {
+        public string Name;
+        public Int64 ID;
+        public int DataType;
+        public bool Outer;
+        public byte ArchivingType;
+        public string Description;
+        public byte TrendDrawType;
+
+        public variable(string AName, Int64 AID)
+        {
+            Name = AName;
+            ID = AID;
+        }
+
+        public Type GetCType(bool AForSource)
+        {
+            if (AForSource)
+            {
+                switch(DataType)
+                {
+                    case 2:
+                    case 3:
+                    case 4:
+                    case 5:
+                    case 6:
+                    case 7:
+                    case 9:
+                    case 10:
+                        return typeof(Double);
+                }
+            }
+            switch(DataType)
+            {
+                case 1:
+                    return typeof(Boolean);
+                case 2:
+                    return typeof(Byte);
+                case 3:
+                    return typeof(UInt16);
+                case 4:
+                    return typeof(SByte);
+                case 5:
+                    return typeof(Int16);
+                case 7:
+                    return typeof(UInt32);
+                case 6:
+                    return typeof(Int32);
+                case 8:
+                    return typeof(Int64);
+                case 9:
+                    return typeof(Single);
+                case 10:
+                    return typeof(Double);
+                case 12:
+                    return typeof(string);
+                case 11:
+                    return typeof(DateTime);
+                default:
+                    return typeof(string);
+            }
+        }
+
+        public void Load(ref BinaryReader AReader)
+		{
+			DataType = AReader.ReadInt32();
+			Outer = AReader.ReadBoolean();
+			ArchivingType = AReader.ReadByte();
+			Description = common_var.ReadStrUnicode(ref AReader);
+			TrendDrawType = AReader.ReadByte();
+		}
+	}
+
+    public class tcpclient
+    {
+        private Socket FSocket;
+        private int FPort;
+        private byte[] FSendQuery;
+        private int FSendQuerySize;
+        private int FQuerySizePos;
+
+        public tcpclient(int APort, int AReceive = 10000, int ASend = 5000)
+        {
+            FPort = APort;
+            FSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp)
+            {
+                ReceiveTimeout = AReceive,
+                SendTimeout = ASend,
+                ReceiveBufferSize = 32 * 1024,
+                SendBufferSize = 32 * 1024
+            };
+        }
+
+        public operationResult Connect()
+        {
+            operationResult result1 = new operationResult();
+            IPEndPoint point = new IPEndPoint(IPAddress.Parse("127.0.0.1"), FPort);
+            try
+            {
+                FSocket.Connect(point);
+                return result1;
+            }
+            catch(ArgumentNullException ex)
+            {
+                result1.setError("ArgumentNullException while trying to Connect: " + ex.Message);
+                return result1;
+            }
+            catch(SocketException ex)
+            {
+                result1.setError("SocketException while trying to Connect: " + ex.Message);
+                return result1;
+            }
+            catch(Exception ex)
+            {
+                result1.setError("Unknown exception while trying to Connect: " + ex.Message);
+                return result1;
+            }
+        }
+
+        public operationResult GetAnswer()
+        {
+            var result1 = new operationResult();
+            try
+            {
+                result1.Data = ReadMemoryStream();
+                if (result1.Data != null)
+                {
+                    result1.Code = result1.Data.ReadUInt16();
+                }
+            }
+            catch(Exception ex)
+            {
+                result1.setError("Get answer error: " + ex.Message);
+            }
+            return result1;
+        }
+
+        public bool Connected()
+        {
+            return FSocket.Connected;
+        }
+
+        #region Read
+        public bool ReadBool()
+        {
+            byte[] data = new byte[1];
+            FSocket.Receive(data);
+            return BitConverter.ToBoolean(data, 0);
+        }
+
+        public byte ReadByte()
+        {
+            byte[] data = new byte[1];
+            FSocket.Receive(data);
+            return data[0];
+        }
+
+        public UInt16 ReadUInt16()
+        {
+            byte[] data = new byte[2];
+            FSocket.Receive(data);
+            return BitConverter.ToUInt16(data, 0);
+        }
+
+        public Int32 ReadInt32()
+        {
+            byte[] data = new byte[4];
+            FSocket.Receive(data);
+            return BitConverter.ToInt32(data, 0);
+        }
+
+        public UInt32 ReadUInt32()
+        {
+            byte[] data = new byte[4];
+            FSocket.Receive(data);
+            return BitConverter.ToUInt32(data, 0);
+        }
+
+        public Int64 ReadInt64()
+        {
+            byte[] data = new byte[8];
+            FSocket.Receive(data);
+            return BitConverter.ToInt64(data, 0);
+        }
+
+        public double ReadDouble()
+        {
+            UInt16 dataSize = ReadUInt16();
+            if (dataSize > 0)
+            {
+                byte[] data = new byte[dataSize];
+                FSocket.Receive(data);
+                string str = Encoding.UTF8.GetString(data);
+                return double.Parse(str.Replace(',', '.'), CultureInfo.InvariantCulture);
+            }
+            return 0;
+        }
+
+        public string ReadStr()
+        {
+            var num = ReadInt32();
+            if (num > 0)
+            {
+                byte[] data = new byte[num];
+                FSocket.Receive(data);
+                return Encoding.UTF8.GetString(data);
+            }
+            return "";
+        }
+
+        public DateTime ReadDateTime()
+        {
+            double dateValue = ReadDouble();
+            return DateTime.FromOADate(dateValue);
+        }
+
+        public BinaryReader ReadMemoryStream()
+        {
+            Int32 dataSize = ReadInt32();
+            if (dataSize > 0)
+            {
+                int total = 0;
+                MemoryStream result = new MemoryStream();
+                while (total < dataSize)
+                {
+                    byte[] data = new byte[2048];
+                    int bytesRecv = FSocket.Receive(data);
+                    result.Write(data, 0, bytesRecv);
+                    total += bytesRecv;
+                }
+                result.Position = 0;
+                return new BinaryReader(result);
+            }
+            return null;
+        }
+        #endregion
+
+        #region Write
+        public void Write(bool value)
+        {
+            byte[] arr = BitConverter.GetBytes(value);
+            int newSize = FSendQuerySize + 1;
+            Array.Resize<byte>(ref FSendQuery, newSize);
+            Array.Copy(arr, 0, FSendQuery, FSendQuerySize, arr.Length);
+            FSendQuerySize = newSize;
+        }
+
+        public void Write(byte value)
+        {
+            byte[] arr = new byte[1];
+            arr[0] = value;
+            int newSize = FSendQuerySize + 1;
+            Array.Resize<byte>(ref FSendQuery, newSize);
+            Array.Copy(arr, 0, FSendQuery, FSendQuerySize, arr.Length);
+            FSendQuerySize = newSize;
+        }
+
+        public void Write(UInt16 value)
+        {
+            byte[] arr = BitConverter.GetBytes(value);
+            int newSize = FSendQuerySize + 2;
+            Array.Resize<byte>(ref FSendQuery, newSize);
+            Array.Copy(arr, 0, FSendQuery, FSendQuerySize, arr.Length);
+            FSendQuerySize = newSize;
+        }
+
+        public void Write(Int32 value)
+        {
+            byte[] dataInt32Array = BitConverter.GetBytes(value);
+            int newSize = FSendQuerySize + 4;
+            Array.Resize<byte>(ref FSendQuery, newSize);
+            Array.Copy(dataInt32Array, 0, FSendQuery, FSendQuerySize, dataInt32Array.Length);
+            FSendQuerySize = newSize;
+        }
+
+        public void Write(UInt32 value)
+        {
+            byte[] dataInt32Array = BitConverter.GetBytes(value);
+            int newSize = FSendQuerySize + 4;
+            Array.Resize<byte>(ref FSendQuery, newSize);
+            Array.Copy(dataInt32Array, 0, FSendQuery, FSendQuerySize, dataInt32Array.Length);
+            FSendQuerySize = newSize;
+        }
+
+        public void Write(Int64 value)
+        {
+            byte[] arr = BitConverter.GetBytes(value);
+            int newSize = FSendQuerySize + 8;
+            Array.Resize<byte>(ref FSendQuery, newSize);
+            Array.Copy(arr, 0, FSendQuery, FSendQuerySize, arr.Length);
+            FSendQuerySize = newSize;
+        }
+
+        public void Write(double value)
+        {
+            string str = value.ToString("0.##########");
+            byte[] strData = Encoding.ASCII.GetBytes(str);
+            byte dataSize = (byte)strData.Length;
+            this.Write(dataSize);
+            int newSize = FSendQuerySize + dataSize;
+            Array.Resize<byte>(ref FSendQuery, newSize);
+            Array.Copy(strData, 0, FSendQuery, FSendQuerySize, dataSize);
+            FSendQuerySize = newSize;
+        }
+
+        public void Write(string value)
+        {
+            byte[] strData = Encoding.UTF8.GetBytes(value);
+            Write(ref strData);
+        }
+
+        public void Write(DateTime value)
+        {
+            Double dateValue = value.ToOADate();
+            Write(dateValue);
+        }
+
+        public void Write(ref MemoryStream value)
+        {
+            byte[] bytes = value.ToArray();
+            Write(ref bytes);
+        }
+
+        public void Write(ref byte[] bytes)
+        {
+            int dataSize = bytes.Length;
+            Write(dataSize);
+            int newSize = FSendQuerySize + dataSize;
+            Array.Resize<byte>(ref FSendQuery, newSize);
+            Array.Copy(bytes, 0, FSendQuery, FSendQuerySize, dataSize);
+            FSendQuerySize = newSize;
+        }
+
+        public void Write(ref FileStream value)
+        {
+            Int64 streamLength = value.Length;
+            MemoryStream ms = new MemoryStream();
+            value.CopyTo(ms);
+            Write(ref ms);
+        }
+
+        #endregion
+
+        public bool BeginSend(UInt16 ACode, bool writeSize = false)
+        {
+            Array.Resize<byte>(ref FSendQuery, 0);
+            FSendQuerySize = 0;
+            if (!(FSocket.Connected))
+            {
+                return false;
+            }
+            Write(ACode);
+            if (writeSize)
+            {
+                FQuerySizePos = FSendQuerySize;
+                Write(0);
+            }
+            else
+            {
+                FQuerySizePos = -1;
+            }
+            return true;
+        }
+
+        public void CancelSend()
+        {
+            Array.Resize<byte>(ref FSendQuery, 0);
+            FSendQuerySize = 0;
+        }
+            
+        public operationResult EndSend()
+        {
+            operationResult result1 = new operationResult();
+            if (FSendQuerySize == 0)
+            {
+                return result1;
+            }
+            try
+            {
+                if (FQuerySizePos > -1)
+                {
+                    byte[] arrSize = BitConverter.GetBytes(FSendQuerySize - FQuerySizePos);
+                    Array.Copy(arrSize, 0, FSendQuery, FQuerySizePos, arrSize.Length);
+                }
+                FSocket.Send(FSendQuery);
+            }
+            catch(ArgumentNullException ex)
+            {
+                result1.setError(common_var.Lang.Str(common_const.phErrorWhileSendingRequestToServer) + " (ArgumentNullException): " + ex.Message);
+            }
+            catch(SocketException ex)
+            {
+                result1.setError(common_var.Lang.Str(common_const.phErrorWhileSendingRequestToServer) + " (SocketException): " + ex.Message);
+            }
+            catch(Exception ex)
+            {
+                result1.setError(common_var.Lang.Str(common_const.phErrorWhileSendingRequestToServer) + " (UnknownException): " + ex.Message);
+            }
+            Array.Resize<byte>(ref FSendQuery, 0);
+            FSendQuerySize = 0;
+            return result1;
+        }
+
+        public void queryPing()
+        {
+        }
+
+        public void Disconnect()
+        {
+            try
+            {
+                FSocket.Shutdown(SocketShutdown.Both);
+                FSocket.Close();
+            }
+            catch(Exception)
+            {
+            }
+        }
+
+        public class operationResult
+        {
+            public ushort Code;
+            public bool Error;
+            public String Message;
+            public BinaryReader Data;
+
+            public operationResult()
+            {
+                Code = 0;
+                Error = false;
+                Message = "";
+            }
+
+            public void setError(string AMessage)
+            {
+                Error = true;
+                Message = AMessage;
+            }
+        }
+    }
+}

@@ -1,0 +1,136 @@
+using ssclib;
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Shapes;
+
+namespace Reports
+{
+  public partial class wndSaveAs : Window
+  {
+
+    public void setCoord(Point coord)
+    {
+      this.WindowStartupLocation = System.Windows.WindowStartupLocation.Manual;
+      this.Left = coord.X;
+      this.Top = coord.Y;
+    }
+
+    private void RefreshLanguage()
+    {
+      this.Title = common_var.Lang.Str(common_const.phSaveAs) + "...";
+      this.lblReportName.Content = common_var.Lang.Str(common_const.phReportName) + ":";
+      this.lblRecent.Content = common_var.Lang.Str(common_const.phPreviouslySavedReports) + ":";
+      this.colReportName.Header = common_var.Lang.Str(common_const.phReportName) + ":";
+      this.btnSave.Content = common_var.Lang.StrUpper(common_const.phSave);
+    }
+
+    public wndSaveAs()
+    {
+      this.InitializeComponent();
+      this.RefreshLanguage();
+    }
+
+    private void RefreshReports()
+    {
+      this.lvReports.Items.Clear();
+      var info = new DirectoryInfo(global.currentProjectPath);
+      if (info.Exists)
+      {
+        DirectoryInfo directoryInfo = new DirectoryInfo(global.currentProjectPath + "Reports\\");
+        if (directoryInfo.Exists)
+        {
+          foreach (FileInfo fileInfo in directoryInfo.GetFiles("*.rin"))
+          {
+            wndSaveAs.lvItemSaveAs lvItemSaveAs = new wndSaveAs.lvItemSaveAs(System.IO.Path.GetFileNameWithoutExtension(fileInfo.Name), fileInfo.CreationTime);
+            this.lvReports.Items.Add(lvItemSaveAs);
+          }
+        }
+        else
+        {
+          var _wnd = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundShe), common_var.Lang.Str(common_const.phReportFolderNotFound), common_const.mbIconType.mbInformation, common_const.mbButtonsType.mbOk);
+          _wnd.Owner = this;
+          _wnd.ShowDialog();
+        }
+      }
+      else
+      {
+        var _wnd = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundShe), common_var.Lang.Str(common_const.phProjectFolderNotFound), common_const.mbIconType.mbInformation, common_const.mbButtonsType.mbOk);
+        _wnd.Owner = this;
+        _wnd.ShowDialog();
+      }
+    }
+
+    private void btnSave_Click(object sender, RoutedEventArgs e)
+    {
+      var str = this.tbReportName.Text.Trim();
+      if (str == "")
+      {
+        var _wnd = new wndMessageBox(common_var.Lang.Str(common_const.phEnterAName), common_var.Lang.Str(common_const.phFirstEnterReportName) + ".", common_const.mbIconType.mbExclamation, common_const.mbButtonsType.mbOk);
+        _wnd.Owner = this;
+        _wnd.ShowDialog();
+        this.tbReportName.Focus();
+      }
+      else
+      {
+        bool flag = false;
+        for (int index = 0; index < this.lvReports.Items.Count; ++index)
+        {
+          if (string.Compare(((wndSaveAs.lvItemSaveAs)this.lvReports.Items[index]).name, str, true) == 0)
+          {
+            flag = true;
+            break;
+          }
+        }
+        if (flag)
+        {
+          wndMessageBox wndMessageBox = new wndMessageBox(common_var.Lang.Str(common_const.phReplace) + "?", common_var.Lang.Str(common_const.phReportAlreadyExistsReplace), common_const.mbIconType.mbQuestion, common_const.mbButtonsType.mbYesNo);
+          wndMessageBox.Owner = this;
+          wndMessageBox.ShowDialog();
+          if (wndMessageBox.result == mbResultType.mbrNo)
+            return;
+        }
+        if (!global.currentReport.SaveAs(str))
+          return;
+        this.Close();
+      }
+    }
+
+    private void lvReports_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+    {
+      FrameworkElement frameworkElement = e.OriginalSource as FrameworkElement;
+      if (!(frameworkElement.DataContext is wndSaveAs.lvItemSaveAs))
+        return;
+      this.btnSave_Click(sender, (RoutedEventArgs)null);
+    }
+
+    private void lvReports_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    {
+      if (this.lvReports.SelectedItems.Count != 1)
+        return;
+      this.tbReportName.Text = ((wndSaveAs.lvItemSaveAs)this.lvReports.SelectedItems[0]).name;
+    }
+
+    private void Window_Loaded(object sender, RoutedEventArgs e)
+    {
+      this.tbReportName.Text = global.currentReport.ReportName;
+      this.RefreshReports();
+    }
+
+    public class lvItemSaveAs
+    {
+      public lvItemSaveAs(string name, DateTime timestamp)
+      {
+        this.name = name;
+        this.timestamp = timestamp.ToString();
+      }
+
+      public string name { get; set; }
+
+      public string timestamp { get; set; }
+    }
+  }
+}
