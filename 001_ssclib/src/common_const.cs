@@ -203,14 +203,63 @@ namespace ssclib
 	}
 
 	/// <summary>
-	/// initSscLib reads a different registry value name for each member to fill common_var.pthData.
+	/// initSscLib reads a different registry value name for vtHASP, vtDemo64 and vtDemoTime to fill
+	/// common_var.pthData; ssClient and Free read no registry and keep the application folder.
 	/// vtHASP is 0, so an unassigned field of this type selects it.
 	/// </summary>
 	public enum versionType
 	{
 		vtHASP,
 		vtDemo64,
-		vtDemoTime
+		vtDemoTime,
+		ssClient,
+		Free
+	}
+
+	// Link processing types (the ST_ menu codes)
+	public enum TCfgProcessingType
+	{
+		ptExactValue = 1, ptLastValue = 2, ptFirstValue = 3, ptAverage = 4, ptMinValue = 5, ptMaxValue = 6, ptIntegral = 7,
+		ptInterpolation = 8, ptOnTimer = 9, ptOffTimer = 10, ptOnCounterValue = 11, ptOffCounterValue = 12,
+		ptDifferenceAccurate = 13, ptDifference = 14
+	}
+
+	// Link arguments (the ART_ codes)
+	public enum TCfgArgument
+	{
+		argValue = 0, argTimestamp = 1, argQuality = 2
+	}
+
+	// Types of the variable parameters in a build request
+	public enum reportVarTypeEnum
+	{
+		etDT = 1
+	}
+
+	// Export formats of a build request
+	public enum reportExportFormatEnum
+	{
+		efNone, efPDF, efHTML, efHTML5, efWord2007, efExcel2007, efExcelXML, efText, efCSV, efDBF, efXPS, efPpt2007, efMDC, efJSON
+	}
+
+	// TCP commands between the report service and the data server, on the cq and sr codes
+	public enum tcpCommand : ushort
+	{
+		cmdServerGoingDown = srNone,
+		cmdSendReportData = srReportData,
+		cmdPing = srKeepAlive,
+		cmdBuildReport = srBuildReport,
+		cmdRequestGetReportData = cqGetData,
+		cmdGetReportDataBuildError = cqBuildQueryError,
+		cmdGetReportDataFileNotFound = cqReportNotFound,
+		cmdGetReportDataInfoFileNotFound = cqInfoFileNotFound,
+		cmdGetReportDataReportLoadError = cqReportLoadError,
+		cmdGetReportDataReadVarValuesError = cqReadVarValuesError,
+		cmdGetReportDataReadDataSourcesError = cqReadSourceDataError,
+		cmdGetReportDataReportRenderError = cqReportRenderError,
+		cmdGetReportDataReportExportError = cqReportExportError,
+		cmdReportDataDone = cqDocumentReady,
+		cmdProcReportDataTimeout = cqDataProcTimeout
 	}
 
 	// Message group

@@ -13,7 +13,7 @@ namespace sscrep
         {
             StiLicense.Key = "YOUR_STIMULSOFT_LICENSE_KEY";
 
-            common_var.initSscLib(GetVersionType(), common_const.appTypeEnum.atRepManager);
+            common_var.initSscLib(GetVersionType(), common_const.appTypeEnum.aptSscRep);
 
             common_var.Log = new log("RepManager-log.txt", false, true);
             common_var.Log.WriteOptions();
