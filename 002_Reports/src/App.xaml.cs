@@ -17,6 +17,7 @@ namespace Reports
     {
         private void App_Startup(object sender, StartupEventArgs e)
         {
+            AppDomain.CurrentDomain.UnhandledException += AllThreadsHandler;
             try
             {
                 // Overriding metadata on DependencyObject changes the defaults for every element:

@@ -20,7 +20,6 @@ using ssclib;
 using Stimulsoft.Client.Designer;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Dictionary;
-using Stimulsoft.Report.Viewer;
 namespace Reports
 {
     /// <summary>
@@ -375,7 +374,7 @@ namespace Reports
                     }
                     catch (Exception Exeption_)
                     {
-                        wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phAccessError), common_var.Lang.Str(common_const.phFailedOpenFile) + ". " + Exeption_.Message, common_const.mbIconType.mtError, common_const.mbButtonsType.mbOk);
+                        wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phAccessError), common_var.Lang.Str(common_const.phFailedOpenFile) + ". " + Exeption_.Message, common_const.mbIconType.mbiError, common_const.mbButtonsType.mbbOK);
                         vclMB.Owner = owner;
                         vclMB.ShowDialog();
                         return false;
@@ -414,7 +413,7 @@ namespace Reports
                     {
                         // Groups added before the read error stay in AItems.
                         vclReader.Close();
-                        wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phReadError), Exeption_.Message, common_const.mbIconType.mtWarning, common_const.mbButtonsType.mbOk);
+                        wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phReadError), Exeption_.Message, common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK);
                         vclMB.Owner = owner;
                         vclMB.ShowDialog();
                         return false;
@@ -422,7 +421,7 @@ namespace Reports
                 }
                 else
                 {
-                    wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundHe), common_var.Lang.Str(common_const.phFileNotFound) + ": " + vclFileName, common_const.mbIconType.mtWarning, common_const.mbButtonsType.mbOk);
+                    wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundHe), common_var.Lang.Str(common_const.phFileNotFound) + ": " + vclFileName, common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK);
                     vclMB.Owner = owner;
                     vclMB.ShowDialog();
                     return false;
@@ -430,7 +429,7 @@ namespace Reports
             }
             else
             {
-                wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundShe), common_var.Lang.Str(common_const.phProjectFolderNotFound), common_const.mbIconType.mtWarning, common_const.mbButtonsType.mbOk);
+                wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundShe), common_var.Lang.Str(common_const.phProjectFolderNotFound), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK);
                 vclMB.Owner = owner;
                 vclMB.ShowDialog();
                 return false;
@@ -519,7 +518,7 @@ namespace Reports
                     }
                     catch (Exception Exeption_)
                     {
-                        wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phAccessError), common_var.Lang.Str(common_const.phFailedOpenFile) + ". " + Exeption_.Message, common_const.mbIconType.mtError, common_const.mbButtonsType.mbOk);
+                        wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phAccessError), common_var.Lang.Str(common_const.phFailedOpenFile) + ". " + Exeption_.Message, common_const.mbIconType.mbiError, common_const.mbButtonsType.mbbOK);
                         vclMB.Owner = owner; vclMB.ShowDialog();
                         return "";
                     };
@@ -549,7 +548,7 @@ namespace Reports
                     }
                     catch (Exception Exeption_)
                     {
-                        wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phReadError), Exeption_.Message, common_const.mbIconType.mtWarning, common_const.mbButtonsType.mbOk);
+                        wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phReadError), Exeption_.Message, common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK);
                         vclMB.Owner = owner;
                         vclMB.ShowDialog();
                         return "";
@@ -563,7 +562,7 @@ namespace Reports
                 }
                 else
                 {
-                    wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundHe), common_var.Lang.Str(common_const.phFileNotFound) + ": " + vclFileName, common_const.mbIconType.mtWarning, common_const.mbButtonsType.mbOk);
+                    wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundHe), common_var.Lang.Str(common_const.phFileNotFound) + ": " + vclFileName, common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK);
                     vclMB.Owner = owner;
                     vclMB.ShowDialog();
                     return "";
@@ -571,7 +570,7 @@ namespace Reports
             }
             else
             {
-                wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundShe), common_var.Lang.Str(common_const.phProjectFolderNotFound), common_const.mbIconType.mtWarning, common_const.mbButtonsType.mbOk);
+                wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundShe), common_var.Lang.Str(common_const.phProjectFolderNotFound), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK);
                 vclMB.Owner = owner;
                 vclMB.ShowDialog();
                 return "";
@@ -605,7 +604,7 @@ namespace Reports
                     }
                     catch (Exception Exeption_)
                     {
-                        wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phAccessError), common_var.Lang.Str(common_const.phFailedOpenVariableFile) + ". " + Exeption_.Message, common_const.mbIconType.mtError, common_const.mbButtonsType.mbOk);
+                        wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phAccessError), common_var.Lang.Str(common_const.phFailedOpenVariableFile) + ". " + Exeption_.Message, common_const.mbIconType.mbiError, common_const.mbButtonsType.mbbOK);
                         vclMB.Owner = owner;
                         vclMB.ShowDialog();
                         return false; 
@@ -626,7 +625,7 @@ namespace Reports
                     catch (Exception Exeption_)
                     {
                         vclReader.Close();
-                        wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phReadError), common_var.Lang.Str(common_const.phVarFileOpenHint) + " " + Exeption_.Message, common_const.mbIconType.mtWarning, common_const.mbButtonsType.mbOk);
+                        wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phReadError), common_var.Lang.Str(common_const.phVarFileOpenHint) + " " + Exeption_.Message, common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK);
                         vclMB.Owner = owner;
                         vclMB.ShowDialog();
                         return false;
@@ -634,7 +633,7 @@ namespace Reports
                 }
                 else
                 {
-                    wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundHe), common_var.Lang.Str(common_const.phVariablesFileNotFound), common_const.mbIconType.mtWarning, common_const.mbButtonsType.mbOk);
+                    wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundHe), common_var.Lang.Str(common_const.phVariablesFileNotFound), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK);
                     vclMB.Owner = owner;
                     vclMB.ShowDialog();
                     return false;
@@ -642,7 +641,7 @@ namespace Reports
             }
             else
             {
-                wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundShe), common_var.Lang.Str(common_const.phProjectFolderNotFound), common_const.mbIconType.mtWarning, common_const.mbButtonsType.mbOk);
+                wndMessageBox vclMB = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundShe), common_var.Lang.Str(common_const.phProjectFolderNotFound), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK);
                 vclMB.Owner = owner;
                 vclMB.ShowDialog();
                 return false;

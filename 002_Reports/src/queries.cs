@@ -155,7 +155,7 @@ namespace Reports
         {
             try
             {
-                global.currentReport.LoadVarValues(ref AData);
+                global.currentReport.LoadVarValues(ref AData, null);
             }
             catch (Exception Exception_)
             {
@@ -251,7 +251,7 @@ namespace Reports
                 Boolean vclRes = true;
                 try
                 {
-                    global.currentReport.QueryGetData(ref AClient);
+                    global.currentReport.QueryGetData(ref AClient, null);
                 }
                 catch (Exception Exception_)
                 {

@@ -9,10 +9,7 @@ using System.Runtime.CompilerServices;
 
 using Stimulsoft.Client.Designer;
 using Stimulsoft.Report.Export;
-using Stimulsoft.Base.Serializing;
-using Stimulsoft.Base.Drawing;
 using Stimulsoft.Report;
-using Stimulsoft.Report.Components;
 
 
 namespace Reports

@@ -35,34 +35,34 @@ namespace Reports
 			RefreshLanguage();
 			switch (buttons)
 			{
-				case common_const.mbButtonsType.OK:
+				case common_const.mbButtonsType.mbbOK:
 					btnCancel.Visibility = Visibility.Hidden;
 					break;
-				case common_const.mbButtonsType.Exit:
+				case common_const.mbButtonsType.mbbExitCancel:
 					btnOK.Content = common_var.Lang.Str(common_const.phExit);
 					break;
-				case common_const.mbButtonsType.YesNoCancel:
+				case common_const.mbButtonsType.mbbYesNo:
 					btnOK.Content = common_var.Lang.Str(common_const.phYes);
 					btnNo.Visibility = Visibility.Visible;
 					btnCancel.Visibility = Visibility.Hidden;
 					break;
-				case common_const.mbButtonsType.YesNo:
+				case common_const.mbButtonsType.mbbYesNoCancel:
 					btnOK.Content = common_var.Lang.Str(common_const.phYes);
 					btnNo.Visibility = Visibility.Visible;
 					break;
 			}
 			switch (icon)
 			{
-				case common_const.mbIconType.hiQuestion:
+				case common_const.mbIconType.mbiQuestion:
 					imgIcon.Source = new BitmapImage(new Uri(@"/images/msgb_question.png", UriKind.Relative));
 					break;
-				case common_const.mbIconType.hiInformation:
+				case common_const.mbIconType.mbiInfo:
 					imgIcon.Source = new BitmapImage(new Uri(@"/images/msgb_info.png", UriKind.Relative));
 					break;
-				case common_const.mbIconType.hiWarning:
+				case common_const.mbIconType.mbiWarning:
 					imgIcon.Source = new BitmapImage(new Uri(@"/images/msgb_warning.png", UriKind.Relative));
 					break;
-				case common_const.mbIconType.hiError:
+				case common_const.mbIconType.mbiError:
 					imgIcon.Source = new BitmapImage(new Uri(@"/images/msgb_error.png", UriKind.Relative));
 					break;
 			}
@@ -136,11 +136,11 @@ namespace Reports
 		{
 			switch (buttons)
 			{
-				case common_const.mbButtonsType.Exit:
+				case common_const.mbButtonsType.mbbExitCancel:
 					_result = mbResultType.mbrExit;
 					break;
-				case common_const.mbButtonsType.YesNo:
-				case common_const.mbButtonsType.YesNoCancel:
+				case common_const.mbButtonsType.mbbYesNo:
+				case common_const.mbButtonsType.mbbYesNoCancel:
 					_result = mbResultType.mbrYes;
 					break;
 				default:

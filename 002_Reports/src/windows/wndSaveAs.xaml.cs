@@ -51,14 +51,14 @@ namespace Reports
         }
         else
         {
-          var _wnd = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundShe), common_var.Lang.Str(common_const.phReportFolderNotFound), common_const.mbIconType.mbInformation, common_const.mbButtonsType.mbOk);
+          var _wnd = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundShe), common_var.Lang.Str(common_const.phReportFolderNotFound), common_const.mbIconType.mbiInfo, common_const.mbButtonsType.mbbOK);
           _wnd.Owner = this;
           _wnd.ShowDialog();
         }
       }
       else
       {
-        var _wnd = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundShe), common_var.Lang.Str(common_const.phProjectFolderNotFound), common_const.mbIconType.mbInformation, common_const.mbButtonsType.mbOk);
+        var _wnd = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundShe), common_var.Lang.Str(common_const.phProjectFolderNotFound), common_const.mbIconType.mbiInfo, common_const.mbButtonsType.mbbOK);
         _wnd.Owner = this;
         _wnd.ShowDialog();
       }
@@ -69,7 +69,7 @@ namespace Reports
       var str = this.tbReportName.Text.Trim();
       if (str == "")
       {
-        var _wnd = new wndMessageBox(common_var.Lang.Str(common_const.phEnterAName), common_var.Lang.Str(common_const.phFirstEnterReportName) + ".", common_const.mbIconType.mbExclamation, common_const.mbButtonsType.mbOk);
+        var _wnd = new wndMessageBox(common_var.Lang.Str(common_const.phEnterAName), common_var.Lang.Str(common_const.phFirstEnterReportName) + ".", common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK);
         _wnd.Owner = this;
         _wnd.ShowDialog();
         this.tbReportName.Focus();
@@ -87,7 +87,7 @@ namespace Reports
         }
         if (flag)
         {
-          wndMessageBox wndMessageBox = new wndMessageBox(common_var.Lang.Str(common_const.phReplace) + "?", common_var.Lang.Str(common_const.phReportAlreadyExistsReplace), common_const.mbIconType.mbQuestion, common_const.mbButtonsType.mbYesNo);
+          wndMessageBox wndMessageBox = new wndMessageBox(common_var.Lang.Str(common_const.phReplace) + "?", common_var.Lang.Str(common_const.phReportAlreadyExistsReplace), common_const.mbIconType.mbiQuestion, common_const.mbButtonsType.mbbYesNo);
           wndMessageBox.Owner = this;
           wndMessageBox.ShowDialog();
           if (wndMessageBox.result == mbResultType.mbrNo)

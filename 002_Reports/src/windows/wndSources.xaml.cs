@@ -125,7 +125,7 @@ namespace Reports
         if (lvItem.src != null)
           str = str.Replace("%src_name%", lvItem.src.SourceName);
       }
-      var _wnd = new wndMessageBox(common_var.Lang.Str(common_const.phDelete) + "?", str, common_const.mbIconType.mbQuestion, common_const.mbButtonsType.mbYesNo);
+      var _wnd = new wndMessageBox(common_var.Lang.Str(common_const.phDelete) + "?", str, common_const.mbIconType.mbiQuestion, common_const.mbButtonsType.mbbYesNo);
       _wnd.Owner = this;
       _wnd.ShowDialog();
       if (_wnd.result == mbResultType.mbrYes)

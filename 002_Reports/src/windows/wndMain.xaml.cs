@@ -29,7 +29,7 @@ namespace Reports
 			@global.currentReportsList = new List<report>(8);
 			common_var.currentVariablesList = new List<variable>(32);
 
-			common_var.initSscLib(common_const.versionType.Free, common_const.appTypeEnum.Reports);
+			common_var.initSscLib(common_const.versionType.Free, common_const.appTypeEnum.aptReports);
 		}
 
 		//---------------------------------------------------
@@ -97,21 +97,21 @@ namespace Reports
 
 					if (tvProjects.Items.Count == 0)
 					{
-						var msgBox = new wndMessageBox("Empty path!", "Projects path is empty: \"" + common_var.pthProjects + "\"", common_const.mbIconType.hiInformation, common_const.mbButtonsType.OK);
+						var msgBox = new wndMessageBox("Empty path!", "Projects path is empty: \"" + common_var.pthProjects + "\"", common_const.mbIconType.mbiInfo, common_const.mbButtonsType.mbbOK);
 						msgBox.Owner = this;
 						msgBox.ShowDialog();
 					}
 				}
 				else
 				{
-					var msgBox = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundHe), "Path to projects not found: \"" + common_var.pthProjects + "\"", common_const.mbIconType.hiError, common_const.mbButtonsType.OK);
+					var msgBox = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundHe), "Path to projects not found: \"" + common_var.pthProjects + "\"", common_const.mbIconType.mbiError, common_const.mbButtonsType.mbbOK);
 					msgBox.Owner = this;
 					msgBox.ShowDialog();
 				}
 			}
 			catch (Exception e)
 			{
-				var msgBox = new wndMessageBox("Find error!", "Find projects exception: " + e.Message, common_const.mbIconType.hiError, common_const.mbButtonsType.OK);
+				var msgBox = new wndMessageBox("Find error!", "Find projects exception: " + e.Message, common_const.mbIconType.mbiError, common_const.mbButtonsType.mbbOK);
 				msgBox.Owner = this;
 				msgBox.ShowDialog();
 			}
@@ -162,7 +162,7 @@ namespace Reports
 			}
 			else
 			{
-				var msgBox = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundShe), common_var.Lang.Str(common_const.phProjectFolderNotFound), common_const.mbIconType.hiError, common_const.mbButtonsType.OK);
+				var msgBox = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundShe), common_var.Lang.Str(common_const.phProjectFolderNotFound), common_const.mbIconType.mbiError, common_const.mbButtonsType.mbbOK);
 				msgBox.Owner = this;
 				msgBox.ShowDialog();
 			}
@@ -196,7 +196,7 @@ namespace Reports
 						}
 						catch
 						{
-							lblReportCreationContext.Content = "---";
+							lblReportVersionContext.Content = "---";
 						}
 					}
 
@@ -278,7 +278,7 @@ namespace Reports
 
 			if (common_var.currentProjectVersion < 229003)
 			{
-				var msgBox = new wndMessageBox(common_var.Lang.Str(common_const.phProjectNeedsUpdated), common_var.Lang.Str(common_const.phProject) + " \"" + @global.currentProjectName + "\" " + common_var.Lang.Str(common_const.phCreatedInOldVersion), common_const.mbIconType.hiInformation, common_const.mbButtonsType.OK);
+				var msgBox = new wndMessageBox(common_var.Lang.Str(common_const.phProjectNeedsUpdated), common_var.Lang.Str(common_const.phProject) + " \"" + @global.currentProjectName + "\" " + common_var.Lang.Str(common_const.phCreatedInOldVersion), common_const.mbIconType.mbiInfo, common_const.mbButtonsType.mbbOK);
 				msgBox.Owner = this;
 				msgBox.ShowDialog();
 				return;
@@ -299,7 +299,7 @@ namespace Reports
 			string reportName = tbNewReportName.Text.Trim();
 			if (reportName == "")
 			{
-				var msgBox = new wndMessageBox(common_var.Lang.Str(common_const.phEnterAName), common_var.Lang.Str(common_const.phFirstEnterReportName), common_const.mbIconType.hiInformation, common_const.mbButtonsType.OK);
+				var msgBox = new wndMessageBox(common_var.Lang.Str(common_const.phEnterAName), common_var.Lang.Str(common_const.phFirstEnterReportName), common_const.mbIconType.mbiInfo, common_const.mbButtonsType.mbbOK);
 				msgBox.Owner = this;
 				msgBox.ShowDialog();
 				tbNewReportName.Focus();
@@ -308,7 +308,7 @@ namespace Reports
 
 			if (common_var.FindReportByName(@global.currentProjectName, reportName) != 0)
 			{
-				var msgBox = new wndMessageBox(common_var.Lang.Str(common_const.phAlreadyExists), common_var.Lang.Str(common_const.phReportAlreadyExists) + ".", common_const.mbIconType.hiInformation, common_const.mbButtonsType.OK);
+				var msgBox = new wndMessageBox(common_var.Lang.Str(common_const.phAlreadyExists), common_var.Lang.Str(common_const.phReportAlreadyExists) + ".", common_const.mbIconType.mbiInfo, common_const.mbButtonsType.mbbOK);
 				msgBox.Owner = this;
 				msgBox.ShowDialog();
 				tbNewReportName.Focus();
@@ -318,7 +318,7 @@ namespace Reports
 			var pathOfProject = new DirectoryInfo(@global.currentProjectPath);
 			if (!pathOfProject.Exists)
 			{
-				var msgBox = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundShe), common_var.Lang.Str(common_const.phProjectFolderNotFound), common_const.mbIconType.hiError, common_const.mbButtonsType.OK);
+				var msgBox = new wndMessageBox(common_var.Lang.Str(common_const.phNotFoundShe), common_var.Lang.Str(common_const.phProjectFolderNotFound), common_const.mbIconType.mbiError, common_const.mbButtonsType.mbbOK);
 				msgBox.Owner = this;
 				msgBox.ShowDialog();
 				return;
@@ -332,7 +332,7 @@ namespace Reports
 				}
 				catch (IOException ex)
 				{
-					var msgBox = new wndMessageBox(common_var.Lang.Str(common_const.phError) + "!", common_var.Lang.Str(common_const.phFailedCreateReportsDirectory) + ". " + ex.Message, common_const.mbIconType.hiError, common_const.mbButtonsType.OK);
+					var msgBox = new wndMessageBox(common_var.Lang.Str(common_const.phError) + "!", common_var.Lang.Str(common_const.phFailedCreateReportsDirectory) + ". " + ex.Message, common_const.mbIconType.mbiError, common_const.mbButtonsType.mbbOK);
 					msgBox.Owner = this;
 					msgBox.ShowDialog();
 					return;
@@ -355,7 +355,7 @@ namespace Reports
 
 		private void btnDeleteReport_Click(object sender, RoutedEventArgs e)
 		{
-			var msgBox = new wndMessageBox(common_var.Lang.Str(common_const.phDelete) + "?", common_var.Lang.Str(common_const.phWantDeleteReport) + " \"" + @global.currentReport.ReportName + "\"?", common_const.mbIconType.hiQuestion, common_const.mbButtonsType.OKCancel);
+			var msgBox = new wndMessageBox(common_var.Lang.Str(common_const.phDelete) + "?", common_var.Lang.Str(common_const.phWantDeleteReport) + " \"" + @global.currentReport.ReportName + "\"?", common_const.mbIconType.mbiQuestion, common_const.mbButtonsType.mbbOKCancel);
 			msgBox.Owner = this;
 			var btnPoint = btnDeleteReport.PointToScreen(new System.Windows.Point(0, btnDeleteReport.ActualHeight));
 			msgBox.setCoord(@global.coordByDpi(this, btnPoint.X - 8, btnPoint.Y + 4));

@@ -525,7 +525,7 @@ namespace Reports
             if (tbName.Text.Trim() == "" && !group && !list)
             {
                 new wndMessageBox(common_var.Lang.Str(pn.phPleaseEnterName) + ".",
-                    common_var.Lang.Str(pn.phNeedEnterVarName), it.itWarning, ft.btOk) { Owner = this }.ShowDialog();
+                    common_var.Lang.Str(pn.phNeedEnterVarName), it.mbiWarning, ft.mbbOK) { Owner = this }.ShowDialog();
                 tbName.Focus();
                 return;
             }
@@ -533,7 +533,7 @@ namespace Reports
             {
                 new wndMessageBox(
                     common_var.Lang.Str(pn.phPleaseSelectSource),
-                    common_var.Lang.Str(pn.phNeedSelectDataSource), it.itWarning, ft.btOk) { Owner = this }.ShowDialog();
+                    common_var.Lang.Str(pn.phNeedSelectDataSource), it.mbiWarning, ft.mbbOK) { Owner = this }.ShowDialog();
                 cmbSource.Focus();
                 return;
             }
@@ -614,7 +614,7 @@ namespace Reports
                             common_var.Lang.Str(pn.phAlreadyExists),
                             common_var.Lang.Str(pn.phSource) + " \"" +
                                 StiSource.Name + "\" " +
-                                common_var.Lang.Str(pn.phAlreadyContainsColumn), it.itWarning, ft.btOk) { Owner = this }.ShowDialog();
+                                common_var.Lang.Str(pn.phAlreadyContainsColumn), it.mbiWarning, ft.mbbOK) { Owner = this }.ShowDialog();
                         tbName.Focus();
                         return;
                     }
@@ -637,7 +637,7 @@ namespace Reports
             {
                 new wndMessageBox(
                     common_var.Lang.Str(pn.phPleaseEnterName) + ".",
-                    common_var.Lang.Str(pn.phNeedEnterColumnName), it.itWarning, ft.btOk) { Owner = this }.ShowDialog();
+                    common_var.Lang.Str(pn.phNeedEnterColumnName), it.mbiWarning, ft.mbbOK) { Owner = this }.ShowDialog();
                 tbName.Focus();
                 return;
             }
@@ -646,7 +646,7 @@ namespace Reports
             {
                 new wndMessageBox(
                     common_var.Lang.Str(pn.phSourceNotFound) + ".",
-                    common_var.Lang.Str(pn.phSource) + " \"" + editSource.SourceName + "\" " + common_var.Lang.Str(pn.phNotExistInReport), it.itWarning, ft.btOk) { Owner = this }.ShowDialog();
+                    common_var.Lang.Str(pn.phSource) + " \"" + editSource.SourceName + "\" " + common_var.Lang.Str(pn.phNotExistInReport), it.mbiWarning, ft.mbbOK) { Owner = this }.ShowDialog();
                 tbName.Focus();
                 return;
             }
@@ -655,7 +655,7 @@ namespace Reports
             {
                 new wndMessageBox(
                     common_var.Lang.Str(pn.phNotFoundShe),
-                    common_var.Lang.Str(pn.phEditableColumnNotFound) + "!", it.itWarning, ft.btOk) { Owner = this }.ShowDialog();
+                    common_var.Lang.Str(pn.phEditableColumnNotFound) + "!", it.mbiWarning, ft.mbbOK) { Owner = this }.ShowDialog();
                 tbName.Focus();
                 return;
             }
@@ -673,7 +673,7 @@ namespace Reports
                     new wndMessageBox(
                         common_var.Lang.Str(pn.phFailed) + "!",
                         common_var.Lang.Str(pn.phFailedRenameEditableColumn) + ". " +
-                            ex.Message, it.itWarning, ft.btOk) { Owner = this }.ShowDialog();
+                            ex.Message, it.mbiWarning, ft.mbbOK) { Owner = this }.ShowDialog();
                     tbName.Focus();
                     return;
                 }

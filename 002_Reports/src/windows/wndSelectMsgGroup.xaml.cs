@@ -50,6 +50,12 @@ namespace Reports
 
     private void OnItemMouseDoubleClick(object sender, MouseButtonEventArgs args)
     {
+      var tvItem = sender as TreeViewItem;
+      if (tvItem != null && tvItem.IsSelected && tvItem.DataContext is treeViewItem)
+      {
+        closeWithApply = true;
+        Close();
+      }
     }
 
     private void btnApply_Click(object sender, RoutedEventArgs e)

@@ -1,6 +1,5 @@
 using ssclib;
 using Stimulsoft.Base;
-using Stimulsoft.Base.Drawing;
 using Stimulsoft.Base.Theme;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Dictionary;
@@ -185,7 +184,7 @@ namespace Reports
             }
 
             wndMessageBox wndQuestion = new wndMessageBox(common_var.Lang.Str(phAddMultipleVariables), common_var.Lang.Str(phWouldAddVariablesToReport),
-                                                          mbIconType.mbInformation, mbButtonsType.mbButtonsYesNo);
+                                                          mbIconType.mbiInfo, mbButtonsType.mbbYesNo);
             wndQuestion.Owner = this;
             wndQuestion.setCoord(mainScreenPos3.X, mainScreenPos3.Y, -screenPos.X, -screenPos.Y, this.ActualHeight);
             wndQuestion.ShowDialog();
@@ -265,7 +264,7 @@ namespace Reports
 
             e.Cancel = true;
 
-            wndMessageBox wndExitQuestion = new wndMessageBox(common_var.Lang.Str(phExit) + "?", common_var.Lang.Str(phWantExitHint), mbIconType.mbInformation, mbButtonsType.mbButtonsYesExit);
+            wndMessageBox wndExitQuestion = new wndMessageBox(common_var.Lang.Str(phExit) + "?", common_var.Lang.Str(phWantExitHint), mbIconType.mbiInfo, mbButtonsType.mbbExitCancel);
             wndExitQuestion.Owner = this;
             wndExitQuestion.ShowDialog();
             if (wndExitQuestion.result == mbResultType.mbrExit)
@@ -294,7 +293,7 @@ namespace Reports
 
         private void miInMainMenu_Click(object sender, RoutedEventArgs e)
         {
-            wndMessageBox wndSaveQuestion = new wndMessageBox(common_var.Lang.Str(phSaveChanges) + "?", common_var.Lang.Str(phSaveChangesToReport), mbIconType.mbInformation, mbButtonsType.mbButtonsYesNoCancel);
+            wndMessageBox wndSaveQuestion = new wndMessageBox(common_var.Lang.Str(phSaveChanges) + "?", common_var.Lang.Str(phSaveChangesToReport), mbIconType.mbiInfo, mbButtonsType.mbbYesNoCancel);
             wndSaveQuestion.Owner = this;
 
             Point pointLocation = miMenu.PointToScreen(new Point(0d, miMenu.ActualHeight));
@@ -303,7 +302,7 @@ namespace Reports
 
             if (wndSaveQuestion.result == mbResultType.mbrYes)
             {
-                if (global.currentReport.Save() != queries.SaveResultType.OK)
+                if (global.currentReport.Save() != 0)
                     return;
             }
 
@@ -317,7 +316,7 @@ namespace Reports
 
         private void miSaveReport_Click(object sender, RoutedEventArgs e)
         {
-            queries.SaveResultType res = global.currentReport.Save();
+            int res = global.currentReport.Save();
         }
 
         private void miLinks_Click(object sender, RoutedEventArgs e)
@@ -363,7 +362,7 @@ namespace Reports
             {
                 setBtnRefreshDataState(false);
 
-                wndMessageBox wndError = new wndMessageBox(common_var.Lang.Str(phError), errorText, mbIconType.mbExclamation, mbButtonsType.mbButtonsOK);
+                wndMessageBox wndError = new wndMessageBox(common_var.Lang.Str(phError), errorText, mbIconType.mbiWarning, mbButtonsType.mbbOK);
                 wndError.Owner = this;
                 wndError.setCoord(pointLocation);
                 wndError.ShowDialog();
@@ -375,7 +374,7 @@ namespace Reports
                 if (!ssclib.common_var.CheckMutex(@"Global\739F-4B17-A64F-BC9F3FEB5CBE-" + global.currentProjectName))
                 {
                     wndMessageBox wndQues = new wndMessageBox(common_var.Lang.Str(phRunProject) + "?", common_var.Lang.Str(phProjectNotRunning),
-                                                              mbIconType.mbInformation, mbButtonsType.mbButtonsYesNo);
+                                                              mbIconType.mbiInfo, mbButtonsType.mbbYesNo);
                     wndQues.Owner = this;
                     wndQues.setCoord(pointLocation);
                     wndQues.ShowDialog();

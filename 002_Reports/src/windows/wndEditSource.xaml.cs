@@ -12,7 +12,7 @@ using common_var = ssclib.common_var;
 
 namespace Reports
 {
-	public class wndEditSource : Window, System.Windows.Markup.IComponentConnector
+	public partial class wndEditSource : Window
 	{
 		public enum sourceEditMode
 		{
@@ -43,125 +43,6 @@ namespace Reports
 		private variable filterVar;
 		private long msgGroupId;
 		private string msgGroupName;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal StackPanel stLeftColumn;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblName;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.TextBox tbName;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.ComboBox cmbType;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblType;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblTypeHint;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.ComboBox cmbBegin;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.TextBox tbBegin;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Button btnBegin;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblBegin;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblBeginHint;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal DockPanel dpInterval;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.ComboBox cmbInterval;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.TextBox tbInterval;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Button btnInterval;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblInterval;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblIntervalHint;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal DockPanel dpMsgGroup;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.TextBox tbdpMsgGroup;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Button btndpMsgGroup;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lbldpMsgGroup;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lbldpMsgGroupHint;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal DockPanel dpCombine;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.TextBox numCombine;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblCombine;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblCombineHint;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal StackPanel stRightColumn;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal DockPanel dpLayer;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.ComboBox cmbLayer;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblLayer;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblLayerHint;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal DockPanel dpMsgFilter;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.ComboBox cmbMsgFilter;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblMsgFilter;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblMsgFilterHint;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.ComboBox cmbEnd;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.TextBox tbEnd;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Button btnEnd;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblEnd;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblEndHint;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal StackPanel spActive;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblActive;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Button btnActive;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal DockPanel dpHideEmpty;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.ComboBox cmbHideEmpty;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblHideEmpty;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblHideEmptyHint;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal StackPanel spFilters;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblFilterTitle;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal DockPanel dpFilterType;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.ComboBox cmbFilterType;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblFilterType;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblFilterTypeHint;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal DockPanel dpFilterVar;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.TextBox tbFilterVar;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Button btnFilterVar;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblFilterVar;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Label lblFilterVarHint;
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		internal System.Windows.Controls.Button btnApply;
-		private bool _contentLoaded;
 
 		public wndEditSource(sourceEditMode mode)
 		{
@@ -478,7 +359,7 @@ namespace Reports
 		{
 			if (this.tbName.Text.Trim() == "")
 			{
-				new wndMessageBox(ssclib.common_var.Lang.Str(ssclib.common_const.phEnterAName), ssclib.common_var.Lang.Str(ssclib.common_const.phEnterNameDataSource), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOk)
+				new wndMessageBox(ssclib.common_var.Lang.Str(ssclib.common_const.phEnterAName), ssclib.common_var.Lang.Str(ssclib.common_const.phEnterNameDataSource), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK)
 				{
 					Owner = this
 				}.ShowDialog();
@@ -492,7 +373,7 @@ namespace Reports
 		{
 			if (this.tbBegin.Text.Trim() == "")
 			{
-				new wndMessageBox(ssclib.common_var.Lang.Str(ssclib.common_const.phEnterAName), ssclib.common_var.Lang.Str(ssclib.common_const.phEnterNameStartVariable), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOk)
+				new wndMessageBox(ssclib.common_var.Lang.Str(ssclib.common_const.phEnterAName), ssclib.common_var.Lang.Str(ssclib.common_const.phEnterNameStartVariable), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK)
 				{
 					Owner = this
 				}.ShowDialog();
@@ -506,7 +387,7 @@ namespace Reports
 		{
 			if (this.tbEnd.Text.Trim() == "")
 			{
-				new wndMessageBox(ssclib.common_var.Lang.Str(ssclib.common_const.phEnterAName), ssclib.common_var.Lang.Str(ssclib.common_const.phEnterNameEndVariable), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOk)
+				new wndMessageBox(ssclib.common_var.Lang.Str(ssclib.common_const.phEnterAName), ssclib.common_var.Lang.Str(ssclib.common_const.phEnterNameEndVariable), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK)
 				{
 					Owner = this
 				}.ShowDialog();
@@ -520,7 +401,7 @@ namespace Reports
 		{
 			if (this.tbBegin.Text.Trim() == this.tbEnd.Text.Trim())
 			{
-				new wndMessageBox(ssclib.common_var.Lang.Str(ssclib.common_const.phVariablesMatch), ssclib.common_var.Lang.Str(ssclib.common_const.phSelectDifferentVariablesStartEnd), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOk)
+				new wndMessageBox(ssclib.common_var.Lang.Str(ssclib.common_const.phVariablesMatch), ssclib.common_var.Lang.Str(ssclib.common_const.phSelectDifferentVariablesStartEnd), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK)
 				{
 					Owner = this
 				}.ShowDialog();
@@ -534,7 +415,7 @@ namespace Reports
 		{
 			if (this.getSourceType() == 1 && this.tbInterval.Text.Trim() == "")
 			{
-				new wndMessageBox(ssclib.common_var.Lang.Str(ssclib.common_const.phEnterAName), ssclib.common_var.Lang.Str(ssclib.common_const.phEnterNameIntervalVariable), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOk)
+				new wndMessageBox(ssclib.common_var.Lang.Str(ssclib.common_const.phEnterAName), ssclib.common_var.Lang.Str(ssclib.common_const.phEnterNameIntervalVariable), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK)
 				{
 					Owner = this
 				}.ShowDialog();
@@ -548,7 +429,7 @@ namespace Reports
 		{
 			if (this.getSourceType() == 2 && this.msgGroupId == long.MinValue)
 			{
-				new wndMessageBox(ssclib.common_var.Lang.Str(ssclib.common_const.phSelectGroup), ssclib.common_var.Lang.Str(ssclib.common_const.phNeedSelectMsgGroup), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOk)
+				new wndMessageBox(ssclib.common_var.Lang.Str(ssclib.common_const.phSelectGroup), ssclib.common_var.Lang.Str(ssclib.common_const.phNeedSelectMsgGroup), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK)
 				{
 					Owner = this
 				}.ShowDialog();
@@ -672,7 +553,7 @@ namespace Reports
 				}
 				else
 				{
-					new wndMessageBox(ssclib.common_var.Lang.Str(ssclib.common_const.phAlreadyExists), ssclib.common_var.Lang.Str(ssclib.common_const.phSourceAlreadyExists), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOk)
+					new wndMessageBox(ssclib.common_var.Lang.Str(ssclib.common_const.phAlreadyExists), ssclib.common_var.Lang.Str(ssclib.common_const.phSourceAlreadyExists), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK)
 					{
 						Owner = this
 					}.ShowDialog();
@@ -758,7 +639,7 @@ namespace Reports
 										base.Close();
 										return;
 									}
-									new wndMessageBox(ssclib.common_var.Lang.Str(ssclib.common_const.phNotFoundHe) + "!", ssclib.common_var.Lang.Str(ssclib.common_const.phEditableSourceNotFound), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOk)
+									new wndMessageBox(ssclib.common_var.Lang.Str(ssclib.common_const.phNotFoundHe) + "!", ssclib.common_var.Lang.Str(ssclib.common_const.phEditableSourceNotFound), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK)
 									{
 										Owner = this
 									}.ShowDialog();
@@ -775,7 +656,7 @@ namespace Reports
 		{
 			if (global.currentReport != null && this.tbName.Text.Trim() == global.currentReport.ReportName)
 			{
-				new wndMessageBox(ssclib.common_var.Lang.Str(ssclib.common_const.phInvalidName), ssclib.common_var.Lang.Str(ssclib.common_const.phDataSourceReportNameError), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOk)
+				new wndMessageBox(ssclib.common_var.Lang.Str(ssclib.common_const.phInvalidName), ssclib.common_var.Lang.Str(ssclib.common_const.phDataSourceReportNameError), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK)
 				{
 					Owner = this
 				}.ShowDialog();
@@ -876,224 +757,6 @@ namespace Reports
 		private void tbFilterVar_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 		{
 			this.btnFilterVar_Click(sender, null);
-		}
-
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			Uri resourceLocator = new Uri("/Reports;component/windows/wndeditsource.xaml", UriKind.Relative);
-			System.Windows.Application.LoadComponent(this, resourceLocator);
-		}
-
-		[DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never)]
-		void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-		{
-			switch (connectionId)
-			{
-			case 1:
-				((wndEditSource)target).Loaded += new RoutedEventHandler(this.Window_Loaded);
-				return;
-			case 2:
-				this.stLeftColumn = (StackPanel)target;
-				return;
-			case 3:
-				this.lblName = (System.Windows.Controls.Label)target;
-				return;
-			case 4:
-				this.tbName = (System.Windows.Controls.TextBox)target;
-				this.tbName.TextChanged += new System.Windows.Controls.TextChangedEventHandler(this.tbName_TextChanged);
-				return;
-			case 5:
-				this.cmbType = (System.Windows.Controls.ComboBox)target;
-				this.cmbType.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.cmbType_SelectionChanged);
-				return;
-			case 6:
-				this.lblType = (System.Windows.Controls.Label)target;
-				return;
-			case 7:
-				this.lblTypeHint = (System.Windows.Controls.Label)target;
-				return;
-			case 8:
-				this.cmbBegin = (System.Windows.Controls.ComboBox)target;
-				this.cmbBegin.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.cmbBegin_SelectionChanged);
-				return;
-			case 9:
-				this.tbBegin = (System.Windows.Controls.TextBox)target;
-				return;
-			case 10:
-				this.btnBegin = (System.Windows.Controls.Button)target;
-				this.btnBegin.Click += new RoutedEventHandler(this.btnBegin_Click);
-				return;
-			case 11:
-				this.lblBegin = (System.Windows.Controls.Label)target;
-				return;
-			case 12:
-				this.lblBeginHint = (System.Windows.Controls.Label)target;
-				return;
-			case 13:
-				this.dpInterval = (DockPanel)target;
-				return;
-			case 14:
-				this.cmbInterval = (System.Windows.Controls.ComboBox)target;
-				this.cmbInterval.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.cmbInterval_SelectionChanged);
-				return;
-			case 15:
-				this.tbInterval = (System.Windows.Controls.TextBox)target;
-				return;
-			case 16:
-				this.btnInterval = (System.Windows.Controls.Button)target;
-				this.btnInterval.Click += new RoutedEventHandler(this.btnInterval_Click);
-				return;
-			case 17:
-				this.lblInterval = (System.Windows.Controls.Label)target;
-				return;
-			case 18:
-				this.lblIntervalHint = (System.Windows.Controls.Label)target;
-				return;
-			case 19:
-				this.dpMsgGroup = (DockPanel)target;
-				return;
-			case 20:
-				this.tbdpMsgGroup = (System.Windows.Controls.TextBox)target;
-				this.tbdpMsgGroup.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(this.tbdpMsgGroup_PreviewMouseLeftButtonDown);
-				return;
-			case 21:
-				this.btndpMsgGroup = (System.Windows.Controls.Button)target;
-				this.btndpMsgGroup.Click += new RoutedEventHandler(this.btndpMsgGroup_Click);
-				return;
-			case 22:
-				this.lbldpMsgGroup = (System.Windows.Controls.Label)target;
-				return;
-			case 23:
-				this.lbldpMsgGroupHint = (System.Windows.Controls.Label)target;
-				return;
-			case 24:
-				this.dpCombine = (DockPanel)target;
-				return;
-			case 25:
-				this.numCombine = (System.Windows.Controls.TextBox)target;
-				this.numCombine.PreviewTextInput += new TextCompositionEventHandler(this.numCombine_PreviewTextInput);
-				return;
-			case 26:
-				this.lblCombine = (System.Windows.Controls.Label)target;
-				return;
-			case 27:
-				this.lblCombineHint = (System.Windows.Controls.Label)target;
-				return;
-			case 28:
-				this.stRightColumn = (StackPanel)target;
-				return;
-			case 29:
-				this.dpLayer = (DockPanel)target;
-				return;
-			case 30:
-				this.cmbLayer = (System.Windows.Controls.ComboBox)target;
-				return;
-			case 31:
-				this.lblLayer = (System.Windows.Controls.Label)target;
-				return;
-			case 32:
-				this.lblLayerHint = (System.Windows.Controls.Label)target;
-				return;
-			case 33:
-				this.dpMsgFilter = (DockPanel)target;
-				return;
-			case 34:
-				this.cmbMsgFilter = (System.Windows.Controls.ComboBox)target;
-				return;
-			case 35:
-				this.lblMsgFilter = (System.Windows.Controls.Label)target;
-				return;
-			case 36:
-				this.lblMsgFilterHint = (System.Windows.Controls.Label)target;
-				return;
-			case 37:
-				this.cmbEnd = (System.Windows.Controls.ComboBox)target;
-				this.cmbEnd.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.cmbEnd_SelectionChanged);
-				return;
-			case 38:
-				this.tbEnd = (System.Windows.Controls.TextBox)target;
-				return;
-			case 39:
-				this.btnEnd = (System.Windows.Controls.Button)target;
-				this.btnEnd.Click += new RoutedEventHandler(this.btnEnd_Click);
-				return;
-			case 40:
-				this.lblEnd = (System.Windows.Controls.Label)target;
-				return;
-			case 41:
-				this.lblEndHint = (System.Windows.Controls.Label)target;
-				return;
-			case 42:
-				this.spActive = (StackPanel)target;
-				return;
-			case 43:
-				this.lblActive = (System.Windows.Controls.Label)target;
-				return;
-			case 44:
-				this.btnActive = (System.Windows.Controls.Button)target;
-				this.btnActive.Click += new RoutedEventHandler(this.btnActive_Click);
-				return;
-			case 45:
-				this.dpHideEmpty = (DockPanel)target;
-				return;
-			case 46:
-				this.cmbHideEmpty = (System.Windows.Controls.ComboBox)target;
-				return;
-			case 47:
-				this.lblHideEmpty = (System.Windows.Controls.Label)target;
-				return;
-			case 48:
-				this.lblHideEmptyHint = (System.Windows.Controls.Label)target;
-				return;
-			case 49:
-				this.spFilters = (StackPanel)target;
-				return;
-			case 50:
-				this.lblFilterTitle = (System.Windows.Controls.Label)target;
-				return;
-			case 51:
-				this.dpFilterType = (DockPanel)target;
-				return;
-			case 52:
-				this.cmbFilterType = (System.Windows.Controls.ComboBox)target;
-				this.cmbFilterType.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.cmbFilterType_SelectionChanged);
-				return;
-			case 53:
-				this.lblFilterType = (System.Windows.Controls.Label)target;
-				return;
-			case 54:
-				this.lblFilterTypeHint = (System.Windows.Controls.Label)target;
-				return;
-			case 55:
-				this.dpFilterVar = (DockPanel)target;
-				return;
-			case 56:
-				this.tbFilterVar = (System.Windows.Controls.TextBox)target;
-				this.tbFilterVar.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(this.tbFilterVar_PreviewMouseLeftButtonDown);
-				return;
-			case 57:
-				this.btnFilterVar = (System.Windows.Controls.Button)target;
-				this.btnFilterVar.Click += new RoutedEventHandler(this.btnFilterVar_Click);
-				return;
-			case 58:
-				this.lblFilterVar = (System.Windows.Controls.Label)target;
-				return;
-			case 59:
-				this.lblFilterVarHint = (System.Windows.Controls.Label)target;
-				return;
-			case 60:
-				this.btnApply = (System.Windows.Controls.Button)target;
-				this.btnApply.Click += new RoutedEventHandler(this.btnApply_Click);
-				return;
-			}
-			this._contentLoaded = true;
 		}
 	}
 }
