@@ -166,6 +166,48 @@ namespace tests
         }
 
         [Fact]
+        public void DataRequestCarriesVariablesLinksAndSources()
+        {
+            Task build = RequestBuild("Daily", new int[0]);
+            Assert.Equal(common_const.cqGetData, fromClient.ReadUInt16());
+            int size = fromClient.ReadInt32();
+            BinaryReader request = new BinaryReader(new MemoryStream(fromClient.ReadBytes(size - 4)));
+            Assert.Equal(new[] { "Demo", "Daily" }, new[] { common_var.ReadStr(ref request), common_var.ReadStr(ref request) });
+            Assert.Equal(4, request.ReadInt32());
+            Assert.Equal("Begin", common_var.ReadStr(ref request));
+            Assert.True(request.ReadBoolean() && request.ReadBoolean());
+            Assert.Equal(Begin.ToOADate().ToString("0.##########"), System.Text.Encoding.ASCII.GetString(request.ReadBytes(request.ReadByte())));
+            common_var.ReadStr(ref request);
+            request.ReadBytes(2);
+            request.ReadBytes(request.ReadByte());
+            Assert.Equal("Interval", common_var.ReadStr(ref request));
+            Assert.True(request.ReadBoolean() && !request.ReadBoolean());
+            Assert.Equal("3600", common_var.ReadStr(ref request));
+            Assert.Equal("Setpoint", common_var.ReadStr(ref request));
+            Assert.False(request.ReadBoolean() && request.ReadBoolean());
+            common_var.ReadStr(ref request);
+            Assert.Equal(1, request.ReadInt32());
+            Assert.Equal(3L, request.ReadInt64());
+            Assert.Equal("Setpoint", common_var.ReadStr(ref request));
+            Assert.False(request.ReadBoolean());
+            Assert.Equal(3, request.ReadInt32());
+            Assert.Equal(new[] { "Hourly", "Begin", "End", "Interval" }, new[] { common_var.ReadStr(ref request), common_var.ReadStr(ref request), common_var.ReadStr(ref request), common_var.ReadStr(ref request) });
+            Assert.Equal(0, request.ReadInt32());
+            Assert.Equal(common_const.ST_PERIODIC, request.ReadByte());
+            request.ReadBytes(1 + 8 + 8 + 4);
+            Assert.False(request.ReadBoolean());
+            Assert.Equal(2, request.ReadInt32());
+            Assert.False(request.ReadBoolean());
+            Assert.Equal("Время", common_var.ReadStr(ref request));
+            Assert.True(request.ReadBoolean());
+            Assert.Equal(1, request.ReadInt32());
+            Assert.Equal(1L, request.ReadInt64());
+            Assert.Equal("Temperature", common_var.ReadStr(ref request));
+            server.Close();
+            build.Wait(10000);
+        }
+
+        [Fact]
         public void OnChangeSourceKeepsChangesInTheRange()
         {
             Task build = RequestBuild("Daily", new int[0]);
