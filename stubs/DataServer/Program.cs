@@ -42,7 +42,7 @@ namespace DataServer
         static int RepId = 1;
         static readonly List<int> Formats = new List<int>();
         static readonly List<string[]> SourceParams = new List<string[]>();
-        static readonly List<KeyValuePair<string, string>> VarParams = new List<KeyValuePair<string, string>>();
+        static readonly List<KeyValuePair<string, object>> VarParams = new List<KeyValuePair<string, object>>();   // a DateTime or text
         static List<Record> Archive = new List<Record>();
         static List<Message> Messages = new List<Message>();
 
@@ -57,7 +57,11 @@ namespace DataServer
                     case "--report": ReportName = value; break;
                     case "--id": RepId = int.Parse(value); break;
                     case "--format": Formats.Add(int.Parse(value)); break;
-                    case "--var": VarParams.Add(new KeyValuePair<string, string>(value.Substring(0, value.IndexOf('=')), value.Substring(value.IndexOf('=') + 1))); break;
+                    case "--var":
+                        string text = value.Substring(value.IndexOf('=') + 1);
+                        bool isDate = DateTime.TryParseExact(text, DateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date);
+                        VarParams.Add(new KeyValuePair<string, object>(value.Substring(0, value.IndexOf('=')), isDate ? date : text));
+                        break;
                     case "--source": SourceParams.Add(value.Split(',')); break;
                     case "--archive": Archive = ReadCsv(value).Select(f => new Record { VarId = long.Parse(f[0]), Time = ParseDate(f[1]), Value = double.Parse(f[2], CultureInfo.InvariantCulture), Quality = uint.Parse(f[3]) }).OrderBy(r => r.Time).ToList(); break;
                     case "--messages": Messages = ReadCsv(value).Select(f => new Message { Time = ParseDate(f[0]), Type = byte.Parse(f[1]), Text = f[2], Id = int.Parse(f[3]), Group = int.Parse(f[4]), Object = f[5], Recovered = ParseDate(f[6]), Confirmed = ParseDate(f[7]), User = f[8] }).ToList(); break;
@@ -143,15 +147,14 @@ namespace DataServer
                 common_var.WriteStr(ref w, type == 2 && p.Length > 6 ? p[6] : "");
             }
             w.Write(VarParams.Count);
-            foreach (KeyValuePair<string, string> p in VarParams)
+            foreach (KeyValuePair<string, object> p in VarParams)
             {
-                bool isDate = DateTime.TryParseExact(p.Value, DateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date);
-                w.Write(isDate ? (byte)common_const.reportVarTypeEnum.etDT : (byte)0);
+                w.Write(p.Value is DateTime ? (byte)common_const.reportVarTypeEnum.etDT : (byte)0);
                 common_var.WriteStr(ref w, p.Key);
-                if (isDate)
-                    w.Write(date.ToOADate());
+                if (p.Value is DateTime)
+                    w.Write(((DateTime)p.Value).ToOADate());
                 else
-                    common_var.WriteStr(ref w, p.Value);
+                    common_var.WriteStr(ref w, (string)p.Value);
             }
             return data.ToArray();
         }
@@ -169,8 +172,8 @@ namespace DataServer
                 if (r.ReadBoolean())
                     vars[name] = r.ReadBoolean() ? DateTime.FromOADate(ReadTextDouble(r)) : common_var.ReadStr(ref r);
             }
-            foreach (KeyValuePair<string, string> p in VarParams)
-                vars[p.Key] = DateTime.TryParseExact(p.Value, DateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date) ? date : p.Value;
+            foreach (KeyValuePair<string, object> p in VarParams)
+                vars[p.Key] = p.Value;
 
             MemoryStream data = new MemoryStream();
             BinaryWriter w = new BinaryWriter(data);

@@ -38,7 +38,7 @@ namespace Stimulsoft.Report.Dictionary
             set { valueObject = ToType(value, CultureInfo.CurrentCulture); }
         }
 
-        internal object ToType(object value, IFormatProvider culture)
+        private object ToType(object value, IFormatProvider culture)
         {
             if (value == null || Type.IsInstanceOfType(value))
                 return value;

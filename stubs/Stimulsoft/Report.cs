@@ -87,7 +87,7 @@ namespace Stimulsoft.Report
                 StiVariable v = new StiVariable((string)e.Attribute("Name"), Type.GetType((string)e.Attribute("Type"), true));
                 v.Description = (string)e.Attribute("Description");
                 v.AllowUseAsSqlParameter = (bool)e.Attribute("Sql");
-                v.ValueObject = v.ToType((string)e.Attribute("Value"), CultureInfo.InvariantCulture);
+                v.ValueObject = (string)e.Attribute("Value");
                 Dictionary.Variables.Add(v);
             }
             foreach (XElement e in root.Elements("DataSource"))
