@@ -685,6 +685,7 @@ namespace Reports
             }
 
             int Div = getDiv();
+            editSource.SourceTable.Columns[editLink.ReportVarName].ColumnName = tbName.Text.Trim();
             editLink.ReportVarName = tbName.Text.Trim();
             editLink.ProcessingType = ((@global.comboProcData)cmbProcType.SelectedItem).ProcessingType;
             editLink.Argument = (byte)cmbArgument.SelectedIndex;

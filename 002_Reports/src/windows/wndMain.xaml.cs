@@ -393,7 +393,7 @@ namespace Reports
 			wndRename.ShowDialog();
 			if (wndRename.result == wndInputBox.ibResultType.ibrApply && @global.currentReport.ReportName != wndRename.value)
 			{
-				if (@global.currentReport.Rename(wndRename.value) != 0)
+				if (@global.currentReport.Load() != 0 || @global.currentReport.Rename(wndRename.value) != 0)
 				{
 					return;
 				}
