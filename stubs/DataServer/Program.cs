@@ -8,6 +8,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -69,6 +70,8 @@ namespace DataServer
                 }
             }
 
+            common_var.initSscLib(common_const.versionType.ssClient, common_const.appTypeEnum.aptSscLib);
+            common_var.Log = new log("DataServer-log.txt", false);
             using Mutex serverMutex = new Mutex(false, @"Global\85D3C4F0-60F9-4497-B9C5-EE14133DAEC9");
             using Mutex reportServerMutex = new Mutex(false, @"Global\438BB32F-85FF-4232-9694-00B7C27CB5B3");
             TcpListener listener = new TcpListener(IPAddress.Loopback, 8754);
@@ -261,31 +264,17 @@ namespace DataServer
             w.Write(recordData.ToArray());
         }
 
-        // One record per row of the time split that sscrep makes (source.FillTableByTime).
+        // One record per row of the time split that sscrep makes, through its own source.FillTableByTime.
         static void Periodic(BinaryWriter w, long varId, DateTime begin, DateTime end, long interval)
         {
             if (interval <= 0 && interval != -1)
                 interval = Math.Max(1, Convert.ToInt64((end - begin).TotalSeconds));
-            DateTime from = begin > DateTime.Now ? DateTime.Now : begin;
-            DateTime to = end > DateTime.Now ? DateTime.Now : end;
-            if ((to - from).TotalSeconds < 10 || (to - from).TotalDays > 3650)
-                return;
-            int row = 0;
-            for (DateTime time = from; time < to; row++)
+            source split = new source(null, "", "", "", "", 0, common_const.ST_PERIODIC, 0, 0, 0) { SourceTable = new DataTable() };
+            split.SourceTable.Columns.Add("Время", typeof(DateTime));
+            split.FillTableByTime(ref split, begin, end, interval);
+            for (int row = 0; row < split.SourceTable.Rows.Count; row++)
             {
-                DateTime rowTime;
-                if (interval != -1)
-                {
-                    time = time.AddSeconds(interval);
-                    rowTime = time;
-                }
-                else
-                {
-                    DateTime next = time.AddMonths(1);
-                    time = new DateTime(next.Year, next.Month, 1);
-                    DateTime last = time.AddMilliseconds(-1);
-                    rowTime = last.Month == from.Month && last.Year == from.Year ? from : last > to ? to : last;
-                }
+                DateTime rowTime = (DateTime)split.SourceTable.Rows[row][0];
                 Record value = Archive.LastOrDefault(a => a.VarId == varId && a.Time <= rowTime);
                 if (value == null)
                     continue;
