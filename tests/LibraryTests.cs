@@ -42,6 +42,19 @@ namespace tests
         }
 
         [Fact]
+        public void ProjectVersionHasTheScaleOfVersionToSummary()
+        {
+            TestEnv.Init();
+            using (BinaryWriter w = new BinaryWriter(File.Create(common_var.GetProjectPath("Demo") + @"\Project.spr")))
+            {
+                w.Write(new DateTime(2026, 1, 1).ToOADate());
+                Array.ForEach(new ushort[] { 2, 7, 3, 1 }, w.Write);
+            }
+            common_var.LoadProjectVersion("Demo");
+            Assert.Equal(2703001, common_var.currentProjectVersion);
+        }
+
+        [Fact]
         public void SplitSettingsRoundTripThroughIni()
         {
             string file = TestEnv.Init() + "ReportSettings.ini";

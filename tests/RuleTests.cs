@@ -107,8 +107,9 @@ namespace tests
             TestEnv.Init();
             log first = new log("rules-log.txt", false);
             first.WriteStr("first line", false);
-            new log("rules-log.txt", false).WriteStr("second line", false);
-            string path = (string)typeof(log).GetField("logFilePath", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            log second = new log("rules-log.txt", false);
+            second.WriteStr("second line", false);
+            string path = (string)typeof(log).GetField("logFilePath", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(second);
             string text = File.ReadAllText(path);
             Assert.DoesNotContain("first line", text);
             Assert.Matches(@"^\S*\d\d\.\d\d\.\d{4} \d\d:\d\d:\d\d\.\d{3} \| second line\r\n$", text);

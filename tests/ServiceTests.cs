@@ -166,6 +166,41 @@ namespace tests
         }
 
         [Fact]
+        public void TimestampArgumentPutsTheTimeIntoANumberColumn()
+        {
+            report rep = TestEnv.MakeReport("Demo", "Daily", Begin, Begin.AddHours(6));
+            rep.FindSourceByName("Hourly").FindLinkByColumnName("Temperature").Argument = (byte)common_const.TCfgArgument.argTimestamp;
+            rep.Save();
+            Task build = RequestBuild("Daily", new int[0]);
+            AnswerData(null, (0, 1, w =>
+            {
+                w.Write(0);
+                w.Write(10.0);
+                w.Write(Begin.AddHours(1).ToOADate());
+                w.Write(192u);
+            }));
+            ExpectDocumentReady(build);
+
+            Assert.Equal(Begin.AddHours(1).ToOADate(), Table("Hourly").Rows[0]["Temperature"]);
+        }
+
+        [Fact]
+        public void SplitValuesAreReadWholeAndACutAnswerIsAnError()
+        {
+            byte[] text = System.Text.Encoding.UTF8.GetBytes("Report 7");
+            server.Send(BitConverter.GetBytes(text.Length));
+            server.Send(text, 3, SocketFlags.None);
+            Task.Delay(300).ContinueWith(t => server.Send(text, 3, text.Length - 3, SocketFlags.None));
+            Assert.Equal("Report 7", client.ReadStr());
+
+            server.Send(new byte[] { 10, 0, 0, 0, 0xFB, 0x01 });    // announces 10 bytes, sends 2
+            server.Close();
+            Task<tcpclient.operationResult> answer = Task.Run(() => client.GetAnswer());
+            Assert.True(answer.Wait(10000));
+            Assert.True(answer.Result.Error);
+        }
+
+        [Fact]
         public void DataRequestCarriesVariablesLinksAndSources()
         {
             Task build = RequestBuild("Daily", new int[0]);

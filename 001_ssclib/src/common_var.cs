@@ -70,14 +70,14 @@ namespace ssclib
 		{
 			case common_const.versionType.vtHASP:
 				// Registry.GetValue returns the supplied default, pthDirectoryApp, when the named
-				// value is absent from the key.
-				pthData = (string)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\Software\\ElroBex", "DataPath", pthDirectoryApp);
+				// value is absent from the key, and null when the key itself is absent.
+				pthData = (string)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\Software\\ElroBex", "DataPath", pthDirectoryApp) ?? pthDirectoryApp;
 				break;
 			case common_const.versionType.vtDemo64:
-				pthData = (string)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\Software\\ElroBex", "DataPathDemo64", pthDirectoryApp);
+				pthData = (string)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\Software\\ElroBex", "DataPathDemo64", pthDirectoryApp) ?? pthDirectoryApp;
 				break;
 			case common_const.versionType.vtDemoTime:
-				pthData = (string)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\Software\\ElroBex", "DataPathTime", pthDirectoryApp);
+				pthData = (string)Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\Software\\ElroBex", "DataPathTime", pthDirectoryApp) ?? pthDirectoryApp;
 				break;
 		}
 		// Collapses any number of trailing backslashes into exactly one, so "D:\Data\\" and
@@ -203,9 +203,10 @@ namespace ssclib
 		if (!File.Exists(vProjectFileName))
 			return;
 		
+		BinaryReader projectReader = null;
 		try
 		{
-			BinaryReader projectReader = new BinaryReader(File.OpenRead(vProjectFileName));
+			projectReader = new BinaryReader(File.OpenRead(vProjectFileName));
 
 			// The 8-byte date at the start of Project.spr is read only to reach the four version
 			// parts that follow it.
@@ -216,15 +217,14 @@ namespace ssclib
 			ushort release = projectReader.ReadUInt16();
 			ushort build = projectReader.ReadUInt16();
 
-			string build_s = build.ToString();
-			if (build_s.Length == 1) build_s = "00" + build_s;
-			else if (build_s.Length == 2) build_s = "0" + build_s;
-			currentProjectVersion = Convert.ToInt32(major.ToString() + minor.ToString() + release.ToString() + build_s);
-
-			projectReader.Close();
+			currentProjectVersion = VersionToSummary(major, minor, release, build);
 		}
 		catch
 		{ }
+		finally
+		{
+			projectReader?.Close();
+		}
 	}
 
 	/// <summary>

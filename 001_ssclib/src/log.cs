@@ -7,11 +7,11 @@ namespace ssclib
   public class log
   {
     private static readonly object SyncWriteObj = new object();
-    private static bool logEnabled = true;
-    private static bool logShowMessageBox;
-    private static string logFileName = "Unknown-log.txt";
-    private static string logFolderPath;
-    private static string logFilePath;
+    private bool logEnabled = true;
+    private bool logShowMessageBox;
+    private string logFileName = "Unknown-log.txt";
+    private string logFolderPath;
+    private string logFilePath;
 
     public delegate void logShowMsgCallback(string title, string msg,
       common_const.mbIconType icon, common_const.mbButtonsType buttons, double x, double y, object owner);
@@ -66,17 +66,17 @@ namespace ssclib
       try
       {
         string text = string.Format("{0:dd.MM.yyy HH:mm:ss.fff} | [{1}.{2}()] {3}\r\n", DateTime.Now,
-          ex.TargetSite.DeclaringType, ex.TargetSite.Name, ex.Message);
+          ex.TargetSite?.DeclaringType, ex.TargetSite?.Name, ex.Message);
 
         lock (SyncWriteObj)
         {
           File.AppendAllText(logFilePath, text, Encoding.UTF8);
+        }
 
-          if (logShowMessageBox && AShowDialog && OnShowMessageEvent != null)
-          {
-            OnShowMessageEvent?.Invoke(" Error!", ex.Message,
-              common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK, 0, 0, null);
-          }
+        if (logShowMessageBox && AShowDialog && OnShowMessageEvent != null)
+        {
+          OnShowMessageEvent?.Invoke(" Error!", ex.Message,
+            common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK, 0, 0, null);
         }
       }
       catch
@@ -98,12 +98,12 @@ namespace ssclib
         lock (SyncWriteObj)
         {
           File.AppendAllText(logFilePath, text, Encoding.UTF8);
+        }
 
-          if (logShowMessageBox && AShowDialog && OnShowMessageEvent != null)
-          {
-            OnShowMessageEvent?.Invoke(" Information", AStr,
-              common_const.mbIconType.mbiInfo, common_const.mbButtonsType.mbbOK, 0, 0, null);
-          }
+        if (logShowMessageBox && AShowDialog && OnShowMessageEvent != null)
+        {
+          OnShowMessageEvent?.Invoke(" Information", AStr,
+            common_const.mbIconType.mbiInfo, common_const.mbButtonsType.mbbOK, 0, 0, null);
         }
       }
       catch
@@ -125,12 +125,12 @@ namespace ssclib
         lock (SyncWriteObj)
         {
           File.AppendAllText(logFilePath, text, Encoding.UTF8);
+        }
 
-          if (OnShowMessageEvent != null && logShowMessageBox)
-          {
-            OnShowMessageEvent?.Invoke(" Information", AStr,
-              common_const.mbIconType.mbiInfo, common_const.mbButtonsType.mbbOK, x, y, ownWindow);
-          }
+        if (OnShowMessageEvent != null && logShowMessageBox)
+        {
+          OnShowMessageEvent?.Invoke(" Information", AStr,
+            common_const.mbIconType.mbiInfo, common_const.mbButtonsType.mbbOK, x, y, ownWindow);
         }
       }
       catch

@@ -237,7 +237,7 @@ namespace ssclib
 
         int SaveInfoFile()
         {
-            FileStream fs = File.Open(common_var.GetReportInfoFilePath(this.ProjectName, this.ReportName), FileMode.OpenOrCreate);
+            FileStream fs = File.Open(common_var.GetReportInfoFilePath(this.ProjectName, this.ReportName), FileMode.Create);
             BinaryWriter writer = new BinaryWriter(fs);
 
             try
@@ -650,7 +650,7 @@ namespace ssclib
                     }
                     else
                     {
-                        aRow[aCol] = Convert.ToDouble(aTimestamp);
+                        aRow[aCol] = aTimestamp.ToOADate();
                     }
                     break;
 

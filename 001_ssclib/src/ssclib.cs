@@ -858,45 +858,60 @@ namespace ssclib
         }
 
         #region Read
+        // Receives until data is full; a closed connection leaves the rest as zeros.
+        private void ReceiveAll(byte[] data)
+        {
+            int total = 0;
+            while (total < data.Length)
+            {
+                int bytesRecv = FSocket.Receive(data, total, data.Length - total, SocketFlags.None);
+                if (bytesRecv == 0)
+                {
+                    break;
+                }
+                total += bytesRecv;
+            }
+        }
+
         public bool ReadBool()
         {
             byte[] data = new byte[1];
-            FSocket.Receive(data);
+            ReceiveAll(data);
             return BitConverter.ToBoolean(data, 0);
         }
 
         public byte ReadByte()
         {
             byte[] data = new byte[1];
-            FSocket.Receive(data);
+            ReceiveAll(data);
             return data[0];
         }
 
         public UInt16 ReadUInt16()
         {
             byte[] data = new byte[2];
-            FSocket.Receive(data);
+            ReceiveAll(data);
             return BitConverter.ToUInt16(data, 0);
         }
 
         public Int32 ReadInt32()
         {
             byte[] data = new byte[4];
-            FSocket.Receive(data);
+            ReceiveAll(data);
             return BitConverter.ToInt32(data, 0);
         }
 
         public UInt32 ReadUInt32()
         {
             byte[] data = new byte[4];
-            FSocket.Receive(data);
+            ReceiveAll(data);
             return BitConverter.ToUInt32(data, 0);
         }
 
         public Int64 ReadInt64()
         {
             byte[] data = new byte[8];
-            FSocket.Receive(data);
+            ReceiveAll(data);
             return BitConverter.ToInt64(data, 0);
         }
 
@@ -906,7 +921,7 @@ namespace ssclib
             if (dataSize > 0)
             {
                 byte[] data = new byte[dataSize];
-                FSocket.Receive(data);
+                ReceiveAll(data);
                 string str = Encoding.UTF8.GetString(data);
                 return double.Parse(str.Replace(',', '.'), CultureInfo.InvariantCulture);
             }
@@ -919,7 +934,7 @@ namespace ssclib
             if (num > 0)
             {
                 byte[] data = new byte[num];
-                FSocket.Receive(data);
+                ReceiveAll(data);
                 return Encoding.UTF8.GetString(data);
             }
             return "";
@@ -941,7 +956,11 @@ namespace ssclib
                 while (total < dataSize)
                 {
                     byte[] data = new byte[2048];
-                    int bytesRecv = FSocket.Receive(data);
+                    int bytesRecv = FSocket.Receive(data, Math.Min(data.Length, dataSize - total), SocketFlags.None);
+                    if (bytesRecv == 0)
+                    {
+                        throw new EndOfStreamException();
+                    }
                     result.Write(data, 0, bytesRecv);
                     total += bytesRecv;
                 }
@@ -1127,10 +1146,13 @@ namespace ssclib
             try
             {
                 FSocket.Shutdown(SocketShutdown.Both);
-                FSocket.Close();
             }
             catch(Exception)
             {
+            }
+            finally
+            {
+                FSocket.Close();
             }
         }
 

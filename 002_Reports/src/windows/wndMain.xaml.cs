@@ -276,7 +276,7 @@ namespace Reports
 				return;
 			}
 
-			if (common_var.currentProjectVersion < 229003)
+			if (common_var.currentProjectVersion < 2209003)
 			{
 				var msgBox = new wndMessageBox(common_var.Lang.Str(common_const.phProjectNeedsUpdated), common_var.Lang.Str(common_const.phProject) + " \"" + @global.currentProjectName + "\" " + common_var.Lang.Str(common_const.phCreatedInOldVersion), common_const.mbIconType.mbiInfo, common_const.mbButtonsType.mbbOK);
 				msgBox.Owner = this;
