@@ -669,9 +669,11 @@ namespace Reports
 
         /// <summary>
         /// Returns true when the typed symbol should be refused: it holds a character other than 0
-        /// to 9, or text with symbol appended parses to a number outside min to max. Example: text
-        /// 12, symbol 5, max 100 gives 125 and true; text 1 gives 15 and false. If the joined text
-        /// does not parse as Int64, for example on overflow, only the digit test decides.
+        /// to 9, or text with symbol appended parses to a number above max, or below min with no
+        /// further digit able to bring it into range. Example: text 12, symbol 5, max 100 gives 125
+        /// and true; text 1 gives 15 and false; min 10 and max 500 let the first digit 1 through.
+        /// If the joined text does not parse as Int64, for example on overflow, only the digit test
+        /// decides.
         /// </summary>
         public static Boolean checkInputInt(String symbol, String text, Int64 min, Int64 max)
         {
@@ -681,7 +683,7 @@ namespace Reports
             Int64 vclTmp;
             if (Int64.TryParse(text + symbol, out vclTmp))
             {
-                if (vclTmp < min || vclTmp > max)
+                if ((vclTmp < min && vclTmp * 10 > max) || vclTmp > max)
                 {
                     return true;
                 }

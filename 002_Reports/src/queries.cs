@@ -50,9 +50,15 @@ namespace Reports
             System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => { callback(serverStartResult.ssrReadSubmittingRequest, common_var.Lang.Str(common_const.phSubmittingRequest) +"."); }));
             Thread.Sleep(10);
             // Invoke waits until request and response handling finish, so the disconnect below
-            // comes only after the answer is read.
-            System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => { cqDoGetReportData(ref icsTcpClient); }));
-            icsTcpClient.Disconnect();
+            // comes only after the answer is read, or after that handling throws.
+            try
+            {
+                System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => { cqDoGetReportData(ref icsTcpClient); }));
+            }
+            finally
+            {
+                icsTcpClient.Disconnect();
+            }
             System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => { callback(serverStartResult.ssrReadDone, ""); }));
         }
         /// <summary>

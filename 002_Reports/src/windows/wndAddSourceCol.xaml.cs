@@ -641,6 +641,14 @@ namespace Reports
                 tbName.Focus();
                 return;
             }
+            variable v = getVar();
+            if (v == null)
+            {
+                new wndMessageBox(
+                    common_var.Lang.Str(pn.phSelectVariable),
+                    common_var.Lang.Str(pn.phNeedToSelectVariable), it.mbiWarning, ft.mbbOK) { Owner = this }.ShowDialog();
+                return;
+            }
             StiDataSource StiSource = editSource.GetStiDataSource();
             if (StiSource == null)
             {
@@ -677,11 +685,6 @@ namespace Reports
                     tbName.Focus();
                     return;
                 }
-            }
-            variable v = getVar();
-            if (v == null)
-            {
-                return;
             }
 
             int Div = getDiv();
@@ -740,11 +743,11 @@ namespace Reports
             wndSelectVar wsv = new wndSelectVar();
             wsv.Owner = this;
             wsv.ShowDialog();
-            // editVar takes whatever the selection window returns. The text changes only when that
-            // value is not null.
-            editVar = wsv.selectedVar;
-            if (editVar != null)
+            // editVar and the text change only when the selection window returns a variable, so a
+            // cancelled selection keeps the current one.
+            if (wsv.selectedVar != null)
             {
+                editVar = wsv.selectedVar;
                 tbLinkTo.Text = editVar.Name;
             }
         }

@@ -152,6 +152,7 @@ namespace Reports
                     alreadyAddedLink.ProjectVarID = currentVariable.ID;
                     alreadyAddedLink.ProjectVar = currentVariable;
                     alreadyAddedLink.ReportVarName = reportVarName;
+                    alreadyAddedLink.IsDynamic = dyn;
                     this.Close();
                 }
             }

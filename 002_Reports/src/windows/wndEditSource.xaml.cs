@@ -712,9 +712,9 @@ namespace Reports
 			wndSelectVar wndSelectVar = new wndSelectVar();
 			wndSelectVar.Owner = this;
 			wndSelectVar.ShowDialog();
-			this.filterVar = wndSelectVar.selectedVar;
-			if (this.filterVar != null)
+			if (wndSelectVar.selectedVar != null)
 			{
+				this.filterVar = wndSelectVar.selectedVar;
 				this.tbFilterVar.Text = this.filterVar.Name;
 			}
 		}

@@ -185,18 +185,22 @@ namespace Reports
 					var filename = @global.currentReportsPath + currRep.ReportName + ".rin";
 					if (File.Exists(filename))
 					{
+						BinaryReader reader = null;
 						try
 						{
-							var reader = new BinaryReader(File.OpenRead(filename));
+							reader = new BinaryReader(File.OpenRead(filename));
 							common_var.ReadStr(ref reader);
 							var version = common_var.LoadVersion(ref reader);
 							var reportVersion = reader.ReadInt32();
 							lblReportVersionContext.Content = version;
-							reader.Close();
 						}
 						catch
 						{
 							lblReportVersionContext.Content = "---";
+						}
+						finally
+						{
+							reader?.Close();
 						}
 					}
 

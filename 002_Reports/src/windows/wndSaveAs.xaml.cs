@@ -90,7 +90,7 @@ namespace Reports
           wndMessageBox wndMessageBox = new wndMessageBox(common_var.Lang.Str(common_const.phReplace) + "?", common_var.Lang.Str(common_const.phReportAlreadyExistsReplace), common_const.mbIconType.mbiQuestion, common_const.mbButtonsType.mbbYesNo);
           wndMessageBox.Owner = this;
           wndMessageBox.ShowDialog();
-          if (wndMessageBox.result == mbResultType.mbrNo)
+          if (wndMessageBox.result != mbResultType.mbrYes)
             return;
         }
         if (!global.currentReport.SaveAs(str))

@@ -378,7 +378,7 @@ namespace Reports
                     wndQues.Owner = this;
                     wndQues.setCoord(pointLocation);
                     wndQues.ShowDialog();
-                    if (wndQues.result == mbResultType.mbrNo)
+                    if (wndQues.result != mbResultType.mbrYes)
                     {
                         setBtnRefreshDataState(false);
                         return;
