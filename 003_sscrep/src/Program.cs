@@ -27,6 +27,11 @@ namespace sscrep
             //чтобы только 1 экземпляр был запущен
             bool createNew;
             Mutex LogMutex = new Mutex(true, "2AE3EA10-E0F8-4632-87E1-9B3B40C9351A", out createNew);
+            if (!createNew)
+            {
+                DoExit(7);
+                return;
+            }
 
             //слишком короткий таймаут приводил к потере соединения (bad pipe message)
             tcpclient client = new tcpclient(8754, 0, 16000);
