@@ -74,8 +74,11 @@ namespace Reports
             wndSelectVar wsel = new wndSelectVar();
             wsel.Owner = this;
             wsel.ShowDialog();
-            selectVar = wsel.selectedVar;
-            if (selectVar != null) tbProjectVar.Text = selectVar.Name;
+            if (wsel.selectedVar != null)
+            {
+                selectVar = wsel.selectedVar;
+                tbProjectVar.Text = selectVar.Name;
+            }
 
         }
 
