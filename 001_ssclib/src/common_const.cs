@@ -606,7 +606,7 @@ namespace ssclib
 	/// trailing comments give the phrase wording.
 	/// </summary>
 	public static int phSelectGroup = 306;			// Вид сообщений
-	public static int phphSelectMsgGroupHint = 307;	// Выберите вид сообщений для запроса.
+	public static int phSelectMsgGroupHint = 307;	// Выберите вид сообщений для запроса.
 	public static int phMsgType = 308;				// Тип сообщений
 	public static int phMsgTypeHint = 309;			// Выберите тип сообщений...
 	public static int phMsgGroup = 310;				// Служебные

@@ -210,7 +210,7 @@ namespace ssclib
 
 			// The 8-byte date at the start of Project.spr is read only to reach the four version
 			// parts that follow it.
-			DateTime dt = ReadDelphiDateTime(ref projectReader);
+			ReadDelphiDateTime(ref projectReader);
 
 			ushort major = projectReader.ReadUInt16();
 			ushort minor = projectReader.ReadUInt16();

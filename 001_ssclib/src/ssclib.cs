@@ -28,11 +28,11 @@ namespace ssclib
             client.Write(TimeTo);
             switch (SourceType)
             {
-                case 1:
+                case common_const.ST_PERIODIC:
                     client.Write(Interval);
                     break;
                 	
-				case 2:
+				case common_const.ST_MESSAGES:
 					client.Write(MsgGroupId);
 					client.Write(MsgFilter);
 					client.Write(MsgFindText);
@@ -102,14 +102,14 @@ namespace ssclib
 
         public void SynchronizeTables()
         {
-            StiDataSource S = GetStiDataSource();
-			if (S == null) return;
+            StiDataSource dataSource = GetStiDataSource();
+			if (dataSource == null) return;
             if (SourceTable.Columns.Count <= 0) return;
 			for (int i = 0; i < SourceTable.Columns.Count;)
             {
-				DataColumn C = SourceTable.Columns[i];
-				if (S.Columns[C.ColumnName] == null)
-				    SourceTable.Columns.Remove(C);
+				DataColumn column = SourceTable.Columns[i];
+				if (dataSource.Columns[column.ColumnName] == null)
+				    SourceTable.Columns.Remove(column);
 				else
 				    i++;
 			}
@@ -146,16 +146,16 @@ namespace ssclib
 
         public link AddLink(long AProjectVarID, string AColumnName, bool ADynamic)
         {
-            link link1 = new link(Owner, AProjectVarID, AColumnName, ADynamic);
-            LinkList.Add(link1);
-            return link1;
+            link newLink = new link(Owner, AProjectVarID, AColumnName, ADynamic);
+            LinkList.Add(newLink);
+            return newLink;
         }
 
         public link AddLink(variable AProjectVar, string AColumnName, bool ADynamic)
         {
-            link link1 = new link(Owner, AProjectVar, AColumnName, ADynamic);
-            LinkList.Add(link1);
-            return link1;
+            link newLink = new link(Owner, AProjectVar, AColumnName, ADynamic);
+            LinkList.Add(newLink);
+            return newLink;
         }
 
         public void AddLink(ref link ALink)
@@ -165,47 +165,47 @@ namespace ssclib
 
         public link FindLink(ref link ALink)
         {
-            int num = 0;
-            link link;
+            int index = 0;
+            link result;
             while (true)
             {
-                if (num < LinkList.Count)
+                if (index < LinkList.Count)
                 {
-                    link link1 = LinkList[num];
-                    if (link1 != ALink)
+                    link current = LinkList[index];
+                    if (current != ALink)
                     {
-                        num++;
+                        index++;
                         continue;
                     }
-                    link = link1;
+                    result = current;
                     break;
                 }
-                link = null;
+                result = null;
                 break;
             }
-            return link;
+            return result;
         }
 
         public void DeleteLink(ref link ALink)
         {
-            int num = 0;
-            while (num < LinkList.Count)
+            int index = 0;
+            while (index < LinkList.Count)
             {
-                link link1 = LinkList[num];
-                if (link1 != ALink)
+                link current = LinkList[index];
+                if (current != ALink)
                 {
-                    num++;
+                    index++;
                     continue;
                 }
-                LinkList.Remove(link1);
+                LinkList.Remove(current);
                 break;
             }
         }
 
         public void DeleteBadLinks()
         {
-            StiDataSource sti = GetStiDataSource();
-            if (sti == null)
+            StiDataSource dataSource = GetStiDataSource();
+            if (dataSource == null)
             {
                 LinkList.Clear();
             }
@@ -214,8 +214,8 @@ namespace ssclib
                 var i = 0;
                 while (i < LinkList.Count)
                 {
-                    link link1 = LinkList[i];
-                    if (sti.Columns[link1.ReportVarName] != null)
+                    link current = LinkList[i];
+                    if (dataSource.Columns[current.ReportVarName] != null)
                         i++;
                     else
                         LinkList.RemoveAt(i);
@@ -225,7 +225,7 @@ namespace ssclib
 
         public link FindLinkByColumnName(string AColumnName)
         {
-            link link1;
+            link result;
             if (LinkList.Count > 0)
             {
                 var i = 0;
@@ -238,18 +238,18 @@ namespace ssclib
                             i++;
                             continue;
                         }
-                        link1 = LinkList[i];
+                        result = LinkList[i];
                         break;
                     }
-                    link1 = null;
+                    result = null;
                     break;
                 }
             }
             else
             {
-                link1 = null;
+                result = null;
             }
-            return link1;
+            return result;
         }
 
         public StiDataSource GetStiDataSource()
@@ -296,15 +296,15 @@ namespace ssclib
                 paramsToApply?.Save(ref AClient);
 
                 AClient.Write(source.Columns.Count);
-                int num2 = 0;
+                int colNum = 0;
                 for (int i = 0; i < source.Columns.Count; i++)
                 {
                     StiDataColumn column = source.Columns[i];
-                    link link2 = FindLinkByColumnName(column.Name);
-                    AClient.Write(link2 != null);
-                    if (link2 != null)
+                    link columnLink = FindLinkByColumnName(column.Name);
+                    AClient.Write(columnLink != null);
+                    if (columnLink != null)
                     {
-                        link2.GetQueryColumn(num2, ref AClient);
+                        columnLink.GetQueryColumn(colNum, ref AClient);
                     }
                     else
                     {
@@ -312,7 +312,7 @@ namespace ssclib
                     }
                     if (!(column is StiCalcDataColumn))
                     {
-                        num2++;
+                        colNum++;
                     }
                 }
             }
@@ -334,11 +334,11 @@ namespace ssclib
             TimeSpan span = ATo - from;
             double totalSeconds = span.TotalSeconds;
             double totalDays = span.TotalDays;
-            string str = $"{from:dd.MM.yyy HH:mm:ss.fff}";
-            string str2 = $"{ATo:dd.MM.yyy HH:mm:ss.fff}";
+            string fromText = $"{from:dd.MM.yyy HH:mm:ss.fff}";
+            string toText = $"{ATo:dd.MM.yyy HH:mm:ss.fff}";
             if ((totalSeconds < 10.0) || (totalDays > 3650.0))
             {
-                common_var.Log.WriteStr(ASource.SourceName + " | " + common_var.Lang.Str(common_const.phTimeRangeTooSmall) + ": " + totalSeconds.ToString() + " " + common_var.Lang.Str(common_const.phSecFrom) + " " + str + " " + common_var.Lang.Str(common_const.phTo) + " " + str2, false);
+                common_var.Log.WriteStr(ASource.SourceName + " | " + common_var.Lang.Str(common_const.phTimeRangeTooSmall) + ": " + totalSeconds.ToString() + " " + common_var.Lang.Str(common_const.phSecFrom) + " " + fromText + " " + common_var.Lang.Str(common_const.phTo) + " " + toText, false);
             }
             else
             {
@@ -351,37 +351,37 @@ namespace ssclib
                 }
                 else
                 {
-                    for (DateTime time2 = from; time2 < ATo;)
+                    for (DateTime rowTime = from; rowTime < ATo;)
                     {
                         DataRow row = SourceTable.NewRow();
                         SourceTable.Rows.Add(row);
                         if (AInterval != -1L)
                         {
-                            time2 = time2.AddSeconds((double)AInterval);
-                            row[index] = time2;
+                            rowTime = rowTime.AddSeconds(AInterval);
+                            row[index] = rowTime;
                         }
                         else
                         {
-                            DateTime time3 = time2.AddMonths(1);
-                            TimeSpan span2 = new DateTime(time3.Year, time3.Month, 1) - time2;
-                            time2 = time2.AddMilliseconds(span2.TotalMilliseconds);
-                            DateTime time4 = time2.AddMilliseconds(-1.0);
-                            if ((time4.Month == from.Month) && (time4.Year == from.Year))
+                            DateTime nextMonth = rowTime.AddMonths(1);
+                            TimeSpan toMonthStart = new DateTime(nextMonth.Year, nextMonth.Month, 1) - rowTime;
+                            rowTime = rowTime.AddMilliseconds(toMonthStart.TotalMilliseconds);
+                            DateTime monthEnd = rowTime.AddMilliseconds(-1.0);
+                            if ((monthEnd.Month == from.Month) && (monthEnd.Year == from.Year))
                             {
                                 row[index] = from;
                             }
-                            else if (time4 > ATo)
+                            else if (monthEnd > ATo)
                             {
                                 row[index] = ATo;
                             }
                             else
                             {
-                                row[index] = time4;
+                                row[index] = monthEnd;
                             }
                         }
                     }
                     SourceTable.AcceptChanges();
-                    common_var.Log.WriteStr(ASource.SourceName + " | " + common_var.Lang.Str(common_const.phSplitIntoLines) + " " + str + " " + common_var.Lang.Str(common_const.phTo) + " " + str2 + ". " + common_var.Lang.Str(common_const.phInterval) + ": " + AInterval.ToString() + " " + common_var.Lang.Str(common_const.phSecTotalLines) + ": " + SourceTable.Rows.Count.ToString(), false);
+                    common_var.Log.WriteStr(ASource.SourceName + " | " + common_var.Lang.Str(common_const.phSplitIntoLines) + " " + fromText + " " + common_var.Lang.Str(common_const.phTo) + " " + toText + ". " + common_var.Lang.Str(common_const.phInterval) + ": " + AInterval.ToString() + " " + common_var.Lang.Str(common_const.phSecTotalLines) + ": " + SourceTable.Rows.Count.ToString(), false);
                 }
             }
         }
@@ -432,58 +432,55 @@ namespace ssclib
                     }
                     else
                     {
-                        var num2 = 0;
-                        bool[] flagArray = new bool[SourceTable.Columns.Count];
+                        var activeCount = 0;
+                        bool[] activeColumns = new bool[SourceTable.Columns.Count];
                         for (int j = 0; j < SourceTable.Columns.Count; j++)
                         {
                             DataColumn column = SourceTable.Columns[j];
                             link link = FindLinkByColumnName(column.ColumnName);
                             if (link == null)
                             {
-                                flagArray[j] = false;
-                                num2++;
+                                activeColumns[j] = false;
+                                activeCount++;
                             }
                             else
                             {
-                                flagArray[j] = link.Active;
+                                activeColumns[j] = link.Active;
                                 if (link.Active)
                                 {
-                                    num2++;
+                                    activeCount++;
                                 }
                             }
                         }
-                        if (num2 != SourceTable.Columns.Count)
+                        if (activeCount != SourceTable.Columns.Count)
                         {
-                            DataRow row = SourceTable.NewRow();
+                            DataRow prevRow = SourceTable.NewRow();
                             for (int j = 0; j < SourceTable.Columns.Count; j++)
                             {
                                 if (j != index)
                                 {
-                                    row[j] = SourceTable.Rows[0][j];
+                                    prevRow[j] = SourceTable.Rows[0][j];
                                 }
                             }
                             var i = 0;
                             while (i < SourceTable.Rows.Count)
                             {
-                                string str2;
-                                bool flag = true;
-                                DataRow row2 = SourceTable.Rows[i];
+                                bool unchanged = true;
+                                DataRow curRow = SourceTable.Rows[i];
                                 for (int j = 0; j < SourceTable.Columns.Count; j++)
                                 {
-                                    if ((j != index) && flagArray[j])
+                                    if ((j != index) && activeColumns[j])
                                     {
-                                        string str = row[j].ToString();
-                                        str2 = row2[j].ToString();
-                                        if (str != str2)
+                                        if (prevRow[j].ToString() != curRow[j].ToString())
                                         {
-                                            flag = false;
-                                            row[j] = row2[j];
+                                            unchanged = false;
+                                            prevRow[j] = curRow[j];
                                         }
                                     }
                                 }
-                                if (flag)
+                                if (unchanged)
                                 {
-                                    SourceTable.Rows.Remove(row2);
+                                    SourceTable.Rows.Remove(curRow);
                                 }
                                 else
                                 {
@@ -512,29 +509,29 @@ namespace ssclib
                             {
                                 timeArray[j] = DateTime.MinValue;
                             }
-                            DataRow row = SourceTable.NewRow();
+                            DataRow prevRow = SourceTable.NewRow();
                             for (int j = 0; j < SourceTable.Columns.Count; j++)
                             {
                                 if (j != index)
                                 {
-                                    row[j] = SourceTable.Rows[0][j];
+                                    prevRow[j] = SourceTable.Rows[0][j];
                                 }
                             }
                             for (int i = 0; i < SourceTable.Rows.Count; i++)
                             {
-                                DataRow row2 = SourceTable.Rows[i];
+                                DataRow curRow = SourceTable.Rows[i];
                                 for (int j = 0; j < SourceTable.Columns.Count; j++)
                                 {
                                     if (j != index)
                                     {
-                                        if (row2[j] == DBNull.Value)
+                                        if (curRow[j] == DBNull.Value)
                                         {
-                                            row2[j] = row[j];
+                                            curRow[j] = prevRow[j];
                                         }
                                         else
                                         {
-                                            row[j] = row2[j];
-                                            timeArray[j] = (DateTime)row2[index];
+                                            prevRow[j] = curRow[j];
+                                            timeArray[j] = (DateTime)curRow[index];
                                         }
                                     }
                                 }
@@ -549,47 +546,47 @@ namespace ssclib
 
         public void ClearEmptyRows(ref source ASource, byte ATrimType)
         {
-            if (ATrimType != 1)
+            if (ATrimType != common_const.ERA_NO_DELETE)
             {
                 if (SourceTable.Columns.Count != 1)
                 {
                     if (SourceTable.Rows.Count > 0)
                     {
-                        string str = "";
-                        var num2 = 0;
-                        if (ATrimType == 2)
+                        string modeText = "";
+                        var removed = 0;
+                        if (ATrimType == common_const.ERA_TRIM_ALL)
                         {
-                            str = "(" + common_var.Lang.Str(common_const.phAll).ToLower() + ")";
+                            modeText = "(" + common_var.Lang.Str(common_const.phAll).ToLower() + ")";
                             for (int i = 0; i < SourceTable.Rows.Count; i++)
                             {
                                 DataRow row = SourceTable.Rows[i];
                                 if (row.RowState == DataRowState.Unchanged)
                                 {
                                     row.Delete();
-                                    num2++;
+                                    removed++;
                                 }
                             }
                         }
-                        else if (ATrimType == 0)
+                        else if (ATrimType == common_const.ERA_TRIM_BEGINEND)
                         {
-                            str = "(" + common_var.Lang.Str(common_const.phAtTheEdges).ToLower() + ")";
+                            modeText = "(" + common_var.Lang.Str(common_const.phAtTheEdges).ToLower() + ")";
                             for (int i = 0; i < SourceTable.Rows.Count; i++)
                             {
-                                DataRow row2 = SourceTable.Rows[i];
-                                if (row2.RowState != DataRowState.Unchanged) break;
-                                row2.Delete();
-                                num2++;
+                                DataRow row = SourceTable.Rows[i];
+                                if (row.RowState != DataRowState.Unchanged) break;
+                                row.Delete();
+                                removed++;
                             }
                             for (int i = SourceTable.Rows.Count - 1; i > 0; i--)
                             {
-                                DataRow row3 = SourceTable.Rows[i];
-                                if (row3.RowState != DataRowState.Unchanged) break;
-                                row3.Delete();
-                                num2++;
+                                DataRow row = SourceTable.Rows[i];
+                                if (row.RowState != DataRowState.Unchanged) break;
+                                row.Delete();
+                                removed++;
                             }
                         }
                         SourceTable.AcceptChanges();
-                        common_var.Log.WriteStr(ASource.SourceName + " | " + common_var.Lang.Str(common_const.phDeletedBlankLines) + " " + str + ". " + common_var.Lang.Str(common_const.phRemoved) + ": " + num2.ToString() + " " + common_var.Lang.Str(common_const.phLinesLeft) + " " + SourceTable.Rows.Count.ToString(), false);
+                        common_var.Log.WriteStr(ASource.SourceName + " | " + common_var.Lang.Str(common_const.phDeletedBlankLines) + " " + modeText + ". " + common_var.Lang.Str(common_const.phRemoved) + ": " + removed.ToString() + " " + common_var.Lang.Str(common_const.phLinesLeft) + " " + SourceTable.Rows.Count.ToString(), false);
                     }
                 }
             }
@@ -614,14 +611,14 @@ namespace ssclib
             for (int i = 0; i < SourceTable.Columns.Count; i++)
             {
                 DataColumn column = SourceTable.Columns[i];
-                object obj2 = column.ExtendedProperties["linkCode"];
-                string text = "";
-                if (obj2 != null)
+                object linkCode = column.ExtendedProperties["linkCode"];
+                string strLinkCode = "";
+                if (linkCode != null)
                 {
-                    text = obj2.ToString();
+                    strLinkCode = linkCode.ToString();
                 }
                 common_var.WriteStr(ref AWriter, column.ColumnName);
-                common_var.WriteStr(ref AWriter, text);
+                common_var.WriteStr(ref AWriter, strLinkCode);
             }
             int count = LinkList.Count;
             AWriter.Write(count);
@@ -655,16 +652,16 @@ namespace ssclib
                 }
                 EmptyRows = AReader.ReadByte();
             }
-            StiDataSource sti = Owner.Report.DataSources[SourceName];
-            if (sti == null)
+            StiDataSource dataSource = Owner.Report.DataSources[SourceName];
+            if (dataSource == null)
             {
                 return false;
             }
-            SourceData = new DataSet(sti.Name);
-            SourceTable = new DataTable(sti.Name);
-            for (int i = 0; i < sti.Columns.Count; i++)
+            SourceData = new DataSet(dataSource.Name);
+            SourceTable = new DataTable(dataSource.Name);
+            for (int i = 0; i < dataSource.Columns.Count; i++)
             {
-                StiDataColumn column = sti.Columns[i];
+                StiDataColumn column = dataSource.Columns[i];
                 if (!(column is StiCalcDataColumn))
                 {
                     Type type = Nullable.GetUnderlyingType(column.Type);
@@ -672,31 +669,30 @@ namespace ssclib
                     {
                         type = column.Type;
                     }
-                    DataColumn column2 = new DataColumn(column.Name, type);
-                    SourceTable.Columns.Add(column2);
+                    SourceTable.Columns.Add(new DataColumn(column.Name, type));
                 }
             }
             if (common_var.currentSummary > 2603004)
             {
-                int num2 = AReader.ReadInt32();
-                for (int j = 0; j < num2; j++)
+                int codeCount = AReader.ReadInt32();
+                for (int j = 0; j < codeCount; j++)
                 {
-                    string text = common_var.ReadStr(ref AReader);
-                    string text2 = common_var.ReadStr(ref AReader);
-                    DataColumn column3 = SourceTable.Columns[text];
-                    if ((column3 != null) && ((text2 != "") && (column3.ExtendedProperties["linkCode"] == null)))
+                    string columnName = common_var.ReadStr(ref AReader);
+                    string linkCode = common_var.ReadStr(ref AReader);
+                    DataColumn column = SourceTable.Columns[columnName];
+                    if ((column != null) && ((linkCode != "") && (column.ExtendedProperties["linkCode"] == null)))
                     {
-                        column3.ExtendedProperties.Add("linkCode", text2);
+                        column.ExtendedProperties.Add("linkCode", linkCode);
                     }
                 }
             }
             SourceData.Tables.Add(SourceTable);
-            int num4 = AReader.ReadInt32();
-            for (int i = 0; i < num4; i++)
+            int linkCount = AReader.ReadInt32();
+            for (int i = 0; i < linkCount; i++)
             {
                 link link = new link(Owner, -1L, "", false);
                 link.Load(ref AReader);
-                int columnIndex = sti.GetColumnIndex(link.ReportVarName);
+                int columnIndex = dataSource.GetColumnIndex(link.ReportVarName);
                 if ((link.ProjectVarID != -1) && (columnIndex != -1))
                 {
                     AddLink(ref link);
@@ -704,10 +700,10 @@ namespace ssclib
             }
             if (common_var.currentSummary <= 2603004)
             {
-                DataColumn column4 = common_var.FindTimeColumn(SourceTable, "Время", true);
-                if ((column4 != null) && !column4.ExtendedProperties.ContainsKey("linkCode"))
+                DataColumn timeColumn = common_var.FindTimeColumn(SourceTable, "Время", true);
+                if ((timeColumn != null) && !timeColumn.ExtendedProperties.ContainsKey("linkCode"))
                 {
-                    column4.ExtendedProperties.Add("linkCode", "colTimestamp");
+                    timeColumn.ExtendedProperties.Add("linkCode", "colTimestamp");
                 }
             }
             return true;
@@ -736,42 +732,42 @@ namespace ssclib
             {
                 switch(DataType)
                 {
-                    case 2:
-                    case 3:
-                    case 4:
-                    case 5:
-                    case 6:
-                    case 7:
-                    case 9:
-                    case 10:
+                    case common_const.DT_BYTE:
+                    case common_const.DT_WORD:
+                    case common_const.DT_SHORTINT:
+                    case common_const.DT_SMALLINT:
+                    case common_const.DT_INTEGER:
+                    case common_const.DT_LONGWORD:
+                    case common_const.DT_SINGLE:
+                    case common_const.DT_DOUBLE:
                         return typeof(Double);
                 }
             }
             switch(DataType)
             {
-                case 1:
+                case common_const.DT_BOOLEAN:
                     return typeof(Boolean);
-                case 2:
+                case common_const.DT_BYTE:
                     return typeof(Byte);
-                case 3:
+                case common_const.DT_WORD:
                     return typeof(UInt16);
-                case 4:
+                case common_const.DT_SHORTINT:
                     return typeof(SByte);
-                case 5:
+                case common_const.DT_SMALLINT:
                     return typeof(Int16);
-                case 7:
+                case common_const.DT_LONGWORD:
                     return typeof(UInt32);
-                case 6:
+                case common_const.DT_INTEGER:
                     return typeof(Int32);
-                case 8:
+                case common_const.DT_INT64:
                     return typeof(Int64);
-                case 9:
+                case common_const.DT_SINGLE:
                     return typeof(Single);
-                case 10:
+                case common_const.DT_DOUBLE:
                     return typeof(Double);
-                case 12:
+                case common_const.DT_STRING:
                     return typeof(string);
-                case 11:
+                case common_const.DT_DATETIME:
                     return typeof(DateTime);
                 default:
                     return typeof(string);
@@ -810,46 +806,46 @@ namespace ssclib
 
         public operationResult Connect()
         {
-            operationResult result1 = new operationResult();
+            operationResult result = new operationResult();
             IPEndPoint point = new IPEndPoint(IPAddress.Parse("127.0.0.1"), FPort);
             try
             {
                 FSocket.Connect(point);
-                return result1;
+                return result;
             }
             catch(ArgumentNullException ex)
             {
-                result1.setError("ArgumentNullException while trying to Connect: " + ex.Message);
-                return result1;
+                result.setError("ArgumentNullException while trying to Connect: " + ex.Message);
+                return result;
             }
             catch(SocketException ex)
             {
-                result1.setError("SocketException while trying to Connect: " + ex.Message);
-                return result1;
+                result.setError("SocketException while trying to Connect: " + ex.Message);
+                return result;
             }
             catch(Exception ex)
             {
-                result1.setError("Unknown exception while trying to Connect: " + ex.Message);
-                return result1;
+                result.setError("Unknown exception while trying to Connect: " + ex.Message);
+                return result;
             }
         }
 
         public operationResult GetAnswer()
         {
-            var result1 = new operationResult();
+            var result = new operationResult();
             try
             {
-                result1.Data = ReadMemoryStream();
-                if (result1.Data != null)
+                result.Data = ReadMemoryStream();
+                if (result.Data != null)
                 {
-                    result1.Code = result1.Data.ReadUInt16();
+                    result.Code = result.Data.ReadUInt16();
                 }
             }
             catch(Exception ex)
             {
-                result1.setError("Get answer error: " + ex.Message);
+                result.setError("Get answer error: " + ex.Message);
             }
-            return result1;
+            return result;
         }
 
         public bool Connected()
@@ -930,10 +926,10 @@ namespace ssclib
 
         public string ReadStr()
         {
-            var num = ReadInt32();
-            if (num > 0)
+            var length = ReadInt32();
+            if (length > 0)
             {
-                byte[] data = new byte[num];
+                byte[] data = new byte[length];
                 ReceiveAll(data);
                 return Encoding.UTF8.GetString(data);
             }
@@ -1069,7 +1065,6 @@ namespace ssclib
 
         public void Write(ref FileStream value)
         {
-            Int64 streamLength = value.Length;
             MemoryStream ms = new MemoryStream();
             value.CopyTo(ms);
             Write(ref ms);
@@ -1106,10 +1101,10 @@ namespace ssclib
             
         public operationResult EndSend()
         {
-            operationResult result1 = new operationResult();
+            operationResult result = new operationResult();
             if (FSendQuerySize == 0)
             {
-                return result1;
+                return result;
             }
             try
             {
@@ -1122,19 +1117,19 @@ namespace ssclib
             }
             catch(ArgumentNullException ex)
             {
-                result1.setError(common_var.Lang.Str(common_const.phErrorWhileSendingRequestToServer) + " (ArgumentNullException): " + ex.Message);
+                result.setError(common_var.Lang.Str(common_const.phErrorWhileSendingRequestToServer) + " (ArgumentNullException): " + ex.Message);
             }
             catch(SocketException ex)
             {
-                result1.setError(common_var.Lang.Str(common_const.phErrorWhileSendingRequestToServer) + " (SocketException): " + ex.Message);
+                result.setError(common_var.Lang.Str(common_const.phErrorWhileSendingRequestToServer) + " (SocketException): " + ex.Message);
             }
             catch(Exception ex)
             {
-                result1.setError(common_var.Lang.Str(common_const.phErrorWhileSendingRequestToServer) + " (UnknownException): " + ex.Message);
+                result.setError(common_var.Lang.Str(common_const.phErrorWhileSendingRequestToServer) + " (UnknownException): " + ex.Message);
             }
             Array.Resize<byte>(ref FSendQuery, 0);
             FSendQuerySize = 0;
-            return result1;
+            return result;
         }
 
         public void queryPing()

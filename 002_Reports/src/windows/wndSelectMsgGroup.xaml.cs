@@ -24,7 +24,7 @@ namespace Reports
     private void RefreshLanguage()
     {
       this.Title = common_var.Lang.Str(common_const.phSelectGroup);
-      this.lblInfo.Text = common_var.Lang.Str(common_const.phphSelectMsgGroupHint);
+      this.lblInfo.Text = common_var.Lang.Str(common_const.phSelectMsgGroupHint);
       this.btnApply.Content = common_var.Lang.StrUpper(common_const.phApply);
     }
 
