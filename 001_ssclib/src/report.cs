@@ -202,7 +202,7 @@ namespace ssclib
             int sourceCount = reader.ReadInt32();
             for (int i = 0; i < sourceCount; i++)
             {
-                source src = this.AddSource("", "", "", "", 0, 1, 250, long.MinValue, 0);
+                source src = this.AddSource("", "", "", "", 0, common_const.ST_PERIODIC, 250, long.MinValue, 0);
                 src.Load(ref reader);
             }
         }
@@ -226,13 +226,13 @@ namespace ssclib
 
         void SaveVersion(ref BinaryWriter writer)
         {
-            writer.Write((ushort)2);
-            writer.Write((ushort)7);
-            writer.Write((ushort)3);
-            writer.Write((ushort)1);
-            writer.Write((byte)6);
-            writer.Write((byte)10);
-            writer.Write((ushort)2025);
+            writer.Write(common_const.pvMajor);
+            writer.Write(common_const.pvMinor);
+            writer.Write(common_const.pvRelease);
+            writer.Write(common_const.pvBuild);
+            writer.Write(common_const.pvDay);
+            writer.Write(common_const.pvMonth);
+            writer.Write(common_const.pvYear);
         }
 
         int SaveInfoFile()
@@ -254,7 +254,7 @@ namespace ssclib
                 writer.Close();
                 common_var.Log.WriteStr(common_var.Lang.Str(common_const.phWriteErrorInfoFile) + ". "
                                         + e.Message, true);
-                return 1;
+                return common_const.EC_INFO_WRITE;
             }
 
             return 0;
@@ -282,14 +282,14 @@ namespace ssclib
             {
                 common_var.Log.WriteStr(common_var.Lang.Str(common_const.phMainReportFileNotFound) + ". "
                                         + common_var.Lang.Str(common_const.phPath) + ": \"" + repFile + "\"", true);
-                return 4;
+                return common_const.EC_REPORT_FILE_NOT_FOUND;
             }
 
             if (!File.Exists(infoFile))
             {
                 common_var.Log.WriteStr(common_var.Lang.Str(common_const.phInfoFileNotFound) + ". "
                                          + common_var.Lang.Str(common_const.phPath) + ": \"" + infoFile + "\"", true);
-                return 3;
+                return common_const.EC_INFO_FILE_NOT_FOUND;
             }
 
             return 0;
@@ -307,7 +307,7 @@ namespace ssclib
             {
                 common_var.Log.WriteStr(common_var.Lang.Str(common_const.phCouldNotOpenInfoFile) + ". "
                                         + e.Message, true);
-                return 2;
+                return common_const.EC_INFO_READ;
             }
 
             BinaryReader binReader = new BinaryReader(fs);
@@ -326,7 +326,7 @@ namespace ssclib
                 binReader.Close();
                 common_var.Log.WriteStr(common_var.Lang.Str(common_const.phReadErrorWhileReadingInfoFile) + ". "
                                        + e.Message, true);
-                return 2;
+                return common_const.EC_INFO_READ;
             }
 
             return 0;
@@ -356,7 +356,7 @@ namespace ssclib
             {
                 common_var.Log.WriteStr(common_var.Lang.Str(common_const.phExceptionOccurredWhileLoadingMainFile) + ". "
                                         + e.Message, true);
-                return 9;
+                return common_const.EC_REPORT_READ;
             }
 
             return LoadInfoFile(infoFile);
@@ -446,15 +446,15 @@ namespace ssclib
             int nameExist = common_var.FindReportByName(this.ProjectName, newName);
             switch (nameExist)
             {
-            case 6:
+            case common_const.EC_REPORT_EXISTS:
                 common_var.Log.WriteStr(common_var.Lang.Str(common_const.phAlreadyExistsReport), true);
                 break;
 
-            case 7:
+            case common_const.EC_INFO_EXISTS:
                 common_var.Log.WriteStr(common_var.Lang.Str(common_const.phAlreadyExistsInfo), true);
                 break;
 
-            case 0:
+            case common_const.EC_NONE:
                 try
                 {
                     string oldFile = common_var.GetReportFilePath(this.ProjectName, this.ReportName);
@@ -475,7 +475,7 @@ namespace ssclib
                 catch (Exception e)
                 {
                     common_var.Log.WriteStr(common_var.Lang.Str(common_const.phRenameReportError) + " " + e.Message, true);
-                    return 8;
+                    return common_const.EC_REPORT_RENAME;
                 }
 
                 return 0;
@@ -562,7 +562,7 @@ namespace ssclib
                     }
                 }
             }
-            else if (src.Periodic != 2)
+            else if (src.Periodic != common_const.ST_MESSAGES)
             {
                 src.SourceTable.Columns.Clear();
             }
@@ -631,11 +631,10 @@ namespace ssclib
         {
             switch (aArg)
             {
-                case 0:
+                case common_const.ART_VALUE:
                     if (aDT == typeof(DateTime))
                     {
-                        DateTime vl = DateTime.FromOADate(aValue);
-                        aRow[aCol] = vl;
+                        aRow[aCol] = DateTime.FromOADate(aValue);
                     }
                     else
                     {
@@ -643,7 +642,7 @@ namespace ssclib
                     }
                     break;
 
-                case 1: // arTimestamp
+                case common_const.ART_TIMESTAMP:
                     if (aDT == typeof(DateTime))
                     {
                         aRow[aCol] = aTimestamp;
@@ -654,11 +653,10 @@ namespace ssclib
                     }
                     break;
 
-                case 2: // arQuality
+                case common_const.ART_QUALITY:
                     if (aDT == typeof(DateTime))
                     {
-                        DateTime vq = DateTime.FromOADate(aQuality);
-                        aRow[aCol] = vq;
+                        aRow[aCol] = DateTime.FromOADate(aQuality);
                     }
                     else
                     {
@@ -774,8 +772,7 @@ namespace ssclib
                         }
                         else if (tp == typeof(TimeSpan))
                         {
-                            TimeSpan ts = TimeSpan.FromSeconds(val);
-                            row[col.Ordinal] = ts;
+                            row[col.Ordinal] = TimeSpan.FromSeconds(val);
                         }
                         else
                         {
@@ -949,15 +946,15 @@ namespace ssclib
             {
                 switch (src.Periodic)
                 {
-                    case 1: // по времени
+                    case common_const.ST_PERIODIC: // по времени
                         this.LoadPeriodic(dbVer, maxPos, ref reader, ref src, ref col, ref lnk);
                         break;
 
-                    case 0: // по изменению
+                    case common_const.ST_ON_CHANGE: // по изменению
                         this.LoadChange(dbVer, maxPos, ref reader, ref src, ref col, ref lnk);
                         break;
 
-                    case 2: // события
+                    case common_const.ST_MESSAGES: // события
                         LoadMessages(dbVer, maxPos, ref reader, ref src);
                         break;
                 }
@@ -985,7 +982,7 @@ namespace ssclib
                     {
                         switch (varType)
                         {
-                            case 1:
+                            case common_const.DT_BOOLEAN:
                                 int vlt = AData.ReadInt32();
                                 if (var.Type == typeof(bool))
                                 {
@@ -1011,20 +1008,17 @@ namespace ssclib
                                 }
                                 break;
 
-                            case 9:
-                            case 10:
-                                double vld = common_var.ReadDelphiDouble(ref AData);
-                                var.Value = vld.ToString();
+                            case common_const.DT_SINGLE:
+                            case common_const.DT_DOUBLE:
+                                var.Value = common_var.ReadDelphiDouble(ref AData).ToString();
                                 break;
 
-                            case 11:
-                                DateTime vldt = common_var.ReadDelphiDateTime(ref AData);
-                                var.ValueObject = vldt;
+                            case common_const.DT_DATETIME:
+                                var.ValueObject = common_var.ReadDelphiDateTime(ref AData);
                                 break;
 
                             default:
-                                string vls = common_var.ReadDelphiStr(ref AData);
-                                var.Value = vls;
+                                var.Value = common_var.ReadDelphiStr(ref AData);
                                 break;
                         }
                     }
@@ -1043,7 +1037,7 @@ namespace ssclib
                     {
                         try
                         {
-                            if (param.VarType == 1)  // DateTime
+                            if (param.VarType == (byte)common_const.reportVarTypeEnum.etDT)
                             {
                                 var.ValueObject = param.ValueDT;
                             }
@@ -1105,7 +1099,7 @@ namespace ssclib
                     step = 6;
                     // Определяем шаг для периодического источника, по умолчанию = 60
                     long interval = 60;
-                    if (src.Periodic == 1)
+                    if (src.Periodic == common_const.ST_PERIODIC)
                     {
                         interval = (long)vars[src.IntervalName].ValueObject;
                     }
@@ -1122,7 +1116,7 @@ namespace ssclib
 
                     step = 8;
                     // Если источник типа по времени
-                    if (src.Periodic == 1)
+                    if (src.Periodic == common_const.ST_PERIODIC)
                     {
                         src.FillTableByTime(ref src, beginTime, endTime, interval);
                     }
@@ -1151,13 +1145,13 @@ namespace ssclib
 
                     switch (src.Periodic)
                     {
-                        case 1: // по времени
+                        case common_const.ST_PERIODIC: // по времени
                             step = 1;
                             // Удаляем строки, не содержавшие данных
                             src.ClearEmptyRows(ref src, src.EmptyRows);
                             break;
 
-                        case 0: // по изменению
+                        case common_const.ST_ON_CHANGE: // по изменению
                             step = 2;
                             StiVariable begVar = this.Report.Dictionary.Variables[src.BeginName];
                             step = 3;
@@ -1175,7 +1169,7 @@ namespace ssclib
                             step = 6;
                             break;
 
-                        case 2:   // плановые остановки
+                        case common_const.ST_MESSAGES:   // плановые остановки
                             break;
 
                         default:
@@ -1265,7 +1259,7 @@ namespace ssclib
                     // Проверяем данные
                     if (CheckDataParamsForSource(ref br, out source src, sourceNum, linkNum, dataSize))
                     {
-                        if (src.Periodic == 2)  // Источник событий
+                        if (src.Periodic == common_const.ST_MESSAGES)  // Источник событий
                         {
                             link nullLink = null;
                             LoadDataForSource(dbVer, maxPos, ref br, ref src, ref nullLink);
