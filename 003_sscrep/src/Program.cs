@@ -26,7 +26,7 @@ namespace sscrep
 
             //чтобы только 1 экземпляр был запущен
             bool createNew;
-            Mutex LogMutex = new Mutex(true, "2AE3EA10-E0F8-4632-87E1-9B3B40C9351A", out createNew);
+            Mutex InstanceMutex = new Mutex(true, "2AE3EA10-E0F8-4632-87E1-9B3B40C9351A", out createNew);
             if (!createNew)
             {
                 DoExit(7);
@@ -49,7 +49,7 @@ namespace sscrep
             }
 
             common_var.Log.WriteStr(common_var.Lang.Str(common_const.phShutdown) + ". ExitCode: " + ExitCode.ToString(), true);
-            LogMutex.Close();
+            InstanceMutex.Close();
         }
 
         static void TryToConnect(ref tcpclient client)

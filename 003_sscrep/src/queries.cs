@@ -175,8 +175,7 @@ namespace sscrep
 
             for (int i = 0; i < fcnt; i++)
             {
-                int fm = data.ReadInt32();
-                nrFormats.Add(fm);
+                nrFormats.Add(data.ReadInt32());
             }
 
             LoadSourceParams(ref data);
@@ -723,7 +722,7 @@ namespace sscrep
 
                         if (nrImageResolution != 0) //0 - в свойствах по умолчанию
                         {
-                            exSettings.ImageResolution = (float)NormalizeImageResolution10_500(nrImageResolution);
+                            exSettings.ImageResolution = NormalizeImageResolution10_500(nrImageResolution);
                         }
 
                         if ((nrEditing == 0) || (nrEditing == 1))
@@ -777,7 +776,7 @@ namespace sscrep
 
                         if (nrImageResolution != 0)
                         {
-                            exSettings.ImageResolution = (float)NormalizeImageResolution50_1200(nrImageResolution);
+                            exSettings.ImageResolution = NormalizeImageResolution50_1200(nrImageResolution);
                         }
 
                         if ((nrExportRtfTextAsImage == 0) || (nrExportRtfTextAsImage == 1))
@@ -822,7 +821,7 @@ namespace sscrep
 
                         if (nrImageResolution != 0)
                         {
-                            exSettings.ImageResolution = (float)NormalizeImageResolution10_500(nrImageResolution);
+                            exSettings.ImageResolution = NormalizeImageResolution10_500(nrImageResolution);
                         }
 
                         sReport.ExportDocument(StiExportFormat.Ppt2007, pth + fileName, exSettings);
@@ -849,7 +848,7 @@ namespace sscrep
                         }
 
                         if (nrImageResolution != 0) {
-                            exSettings.ImageResolution = (float)NormalizeImageResolution10_500(nrImageResolution);
+                            exSettings.ImageResolution = NormalizeImageResolution10_500(nrImageResolution);
                         }
 
                         if ((nrEditing == 0) || (nrEditing == 1))
@@ -902,7 +901,7 @@ namespace sscrep
 
                         if (nrImageResolution != 0)
                         {
-                            exSettings.ImageResolution = (float)NormalizeImageResolution10_500(nrImageResolution);
+                            exSettings.ImageResolution = NormalizeImageResolution10_500(nrImageResolution);
                         }
 
                         sReport.ExportDocument(StiExportFormat.Xps, pth + fileName, exSettings);
