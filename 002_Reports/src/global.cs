@@ -90,15 +90,15 @@ namespace Reports
             // value keeps the type chosen so far.
             switch (AArgument)
             {
-                case 1:
+                case common_const.ART_TIMESTAMP:
                     vclType = typeof(DateTime);
                     break;
-                case 2:
+                case common_const.ART_QUALITY:
                     vclType = typeof(UInt32);
                     break;
             };
             // Periodic?
-            if (ASource.Periodic == 1)
+            if (ASource.Periodic == common_const.ST_PERIODIC)
             {
                 // Only for sources with Periodic equal to 1; the codes match fillProcTypeComboBox,
                 // where 11 and 12 are the on and off counts and 9 and 10 the on and off times.
@@ -106,13 +106,13 @@ namespace Reports
                 switch (AProcessingType)
                 {
                     // If count, then Int32
-                    case 11:
-                    case 12:
+                    case common_const.ST_COUNT_ON:
+                    case common_const.ST_COUNT_OFF:
                         vclType = typeof(Int32);
                         break;
                     // OnTime или OffTime?
-                    case 9:
-                    case 10:
+                    case common_const.ST_TIME_ON:
+                    case common_const.ST_TIME_OFF:
                         vclType = typeof(TimeSpan);
                         break;
                 }
@@ -202,33 +202,33 @@ namespace Reports
         public static void fillProcTypeComboBox(ref ComboBox combo)
         {
             combo.Items.Clear();
-            comboProcData vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phLastValue), 2);
+            comboProcData vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phLastValue), common_const.ST_LAST);
             combo.Items.Add(vclProcData);
-            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phFirstValue), 3);
+            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phFirstValue), common_const.ST_FIRST);
             combo.Items.Add(vclProcData);
-            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phMinimum), 5);
+            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phMinimum), common_const.ST_MIN);
             combo.Items.Add(vclProcData);
-            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phMaximum), 6);
+            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phMaximum), common_const.ST_MAX);
             combo.Items.Add(vclProcData);
-            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phAverage), 4);
+            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phAverage), common_const.ST_AVERAGE);
             combo.Items.Add(vclProcData);
-            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phIntegral), 7);
+            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phIntegral), common_const.ST_INTEGRAL);
             combo.Items.Add(vclProcData);
-            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phInterpolation), 8);
+            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phInterpolation), common_const.ST_INTERPOLATION);
             combo.Items.Add(vclProcData);
-            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phExact), 1);
+            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phExact), common_const.ST_NOW);
             combo.Items.Add(vclProcData);
-            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phOnCount), 11);
+            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phOnCount), common_const.ST_COUNT_ON);
             combo.Items.Add(vclProcData);
-            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phOffCount), 12);
+            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phOffCount), common_const.ST_COUNT_OFF);
             combo.Items.Add(vclProcData);
-            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phOnTime), 9);
+            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phOnTime), common_const.ST_TIME_ON);
             combo.Items.Add(vclProcData);
-            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phOffTime), 10);
+            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phOffTime), common_const.ST_TIME_OFF);
             combo.Items.Add(vclProcData);
-            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phDifference) + " (" + common_var.Lang.StrLower(common_const.phExact) + ")", 13);
+            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phDifference) + " (" + common_var.Lang.StrLower(common_const.phExact) + ")", common_const.ST_DIFFERENCE_EXACT);
             combo.Items.Add(vclProcData);
-            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phDifference), 14);
+            vclProcData = new comboProcData(common_var.Lang.StrLower(common_const.phDifference), common_const.ST_DIFFERENCE);
             combo.Items.Add(vclProcData);
             // Clearing the items empties the selection, so this selects the first entry, last
             // value with code 2.
@@ -276,8 +276,8 @@ namespace Reports
             // Folders are inserted from index 0 upward, ahead of the variables already added but
             // in file order. Example: nodes v1, v2 plus folders A, B give A, B, v1, v2.
             Int32 vclInsertIndex = 0;
-            Int32 vclSize1 = AReader.ReadInt32();
-            for (Int32 i = 0; i < vclSize1; i++)
+            Int32 vclFolderCount = AReader.ReadInt32();
+            for (Int32 i = 0; i < vclFolderCount; i++)
             {
                 treeViewItem vclNode = new treeViewItem(common_var.ReadStr(ref AReader), treeViewItemType.tvitFolder);
                 ANode.items.Insert(vclInsertIndex, vclNode);
@@ -322,28 +322,28 @@ namespace Reports
         static private void createBaseMessageGroups(ItemCollection AItems)
         {
             treeViewItem vclGroup = new treeViewItem(common_var.Lang.Str(common_const.phUnconfirmed), treeViewItemType.tvitFolder);
-            vclGroup.id  = -1000;
+            vclGroup.id  = common_const.MSGG_UNCONFIRMED;
             vclGroup.tag = 0;
             AItems.Add(vclGroup);
             vclGroup     = new treeViewItem(common_var.Lang.Str(common_const.phAllMessages), treeViewItemType.tvitFolder);
-            vclGroup.id  = -1;
+            vclGroup.id  = common_const.MSGG_ALL;
             vclGroup.tag = 0;
             AItems.Add(vclGroup);
             // Consolidated groups
             vclGroup = new treeViewItem(common_var.Lang.Str(common_const.phActiveMessages), treeViewItemType.tvitFolder);
-            vclGroup.id = -1001;
+            vclGroup.id = common_const.MSGG_ACTIVE;
             vclGroup.tag = 0;
             AItems.Add(vclGroup);
             vclGroup = new treeViewItem(common_var.Lang.Str(common_const.phUserActions), treeViewItemType.tvitFolder);
-            vclGroup.id = -4;
+            vclGroup.id = common_const.MSGG_ACTIONS;
             vclGroup.tag = 0;
             AItems.Add(vclGroup);
             vclGroup = new treeViewItem(common_var.Lang.Str(common_const.phBordersViolation), treeViewItemType.tvitFolder);
-            vclGroup.id = -2;
+            vclGroup.id = common_const.MSGG_LIMITS;
             vclGroup.tag = 0;
             AItems.Add(vclGroup);
             vclGroup = new treeViewItem(common_var.Lang.Str(common_const.phUsers), treeViewItemType.tvitFolder);
-            vclGroup.id = -3;
+            vclGroup.id = common_const.MSGG_USERS;
             vclGroup.tag = 0;
             AItems.Add(vclGroup);
         }
@@ -478,28 +478,28 @@ namespace Reports
             {
                 return "";
             }
-            else if (id == -1001)
+            else if (id == common_const.MSGG_ACTIVE)
             {
                 return common_var.Lang.Str(common_const.phActiveMessages);
             }
-            else if (id == -1000)
+            else if (id == common_const.MSGG_UNCONFIRMED)
             {
                 return common_var.Lang.Str(common_const.phUnconfirmed);
             }
-            else if (id == -4)
+            else if (id == common_const.MSGG_ACTIONS)
             {
                 return common_var.Lang.Str(common_const.phUserActions);
             }
-            else if (id == -2)
+            else if (id == common_const.MSGG_LIMITS)
             {
                 return common_var.Lang.Str(common_const.phBordersViolation);
             }
-            else if (id == -3)
+            else if (id == common_const.MSGG_USERS)
             {
                 return common_var.Lang.Str(common_const.phUsers);
             }
 
-            else if (id == -1)
+            else if (id == common_const.MSGG_ALL)
             {
                 return common_var.Lang.Str(common_const.phAllMessages);
             }

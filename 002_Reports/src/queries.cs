@@ -208,7 +208,7 @@ namespace Reports
                     }
                     else
                     {   // Сообщение не об ошибке
-                        Int32 vclPhraseIndex = common_var.GetPhraseByResponseCode((int)vclResp.Code);
+                        Int32 vclPhraseIndex = common_var.GetPhraseByResponseCode(vclResp.Code);
                         if (vclPhraseIndex != -1)
                         {                            
                             common_var.Log.WriteStr(common_var.Lang.Str(vclPhraseIndex), wndCoord.X, wndCoord.Y, wndOwner);
@@ -233,7 +233,7 @@ namespace Reports
         /// </summary>
         public static void cqDoActivateProject(ref tcpclient AClient)
         {
-            if(AClient.BeginSend(3, false))
+            if(AClient.BeginSend(common_const.cqActivateProject, false))
             {
                 AClient.Write(global.currentProjectName);
                 tcpclient.operationResult vclRes = AClient.EndSend();
@@ -252,7 +252,7 @@ namespace Reports
         /// </summary>
         public static void cqDoGetReportData(ref tcpclient AClient)
         {   // Подготовка запроса на получение данных для отчета
-            if(AClient.BeginSend(1, true))
+            if(AClient.BeginSend(common_const.cqGetData, true))
             {
                 Boolean vclRes = true;
                 try
@@ -263,7 +263,7 @@ namespace Reports
                 {
                     vclRes = false;
                     common_var.Log.WriteStr(common_var.Lang.Str(common_const.phFailedCreateFetchRequest) + ". " + Exception_.Message, wndCoord.X, wndCoord.Y, wndOwner);
-                    if (AClient.BeginSend(2, false))
+                    if (AClient.BeginSend(common_const.cqBuildQueryError, false))
                     {
                         global.currentReport.QueryBuildError(ref AClient, Exception_.Message);    
                     };

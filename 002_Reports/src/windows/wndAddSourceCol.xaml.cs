@@ -246,16 +246,16 @@ namespace Reports
             {
                 switch (cd.ProcessingType)
                 {
-                    case 1:
-                    case 4:
-                    case 7:
-                    case 8:
-                    case 9:
-                    case 10:
-                    case 11:
-                    case 12:
-                    case 13:
-                    case 14:
+                    case pn.ST_NOW:
+                    case pn.ST_AVERAGE:
+                    case pn.ST_INTEGRAL:
+                    case pn.ST_INTERPOLATION:
+                    case pn.ST_TIME_ON:
+                    case pn.ST_TIME_OFF:
+                    case pn.ST_COUNT_ON:
+                    case pn.ST_COUNT_OFF:
+                    case pn.ST_DIFFERENCE_EXACT:
+                    case pn.ST_DIFFERENCE:
                         cmbArgument.SelectedIndex = 0;
                         cmbArgument.Visibility = Visibility.Collapsed;
                         lblArgument.Visibility = Visibility.Collapsed;
@@ -280,7 +280,7 @@ namespace Reports
             {
                 StiDataSource ds = @global.currentReport.Report.DataSources[i];
                 source s = @global.currentReport.FindSourceByName(ds.Name);
-                if (s != null && s.Periodic != 2)
+                if (s != null && s.Periodic != pn.ST_MESSAGES)
                 {
                     cd = new comboSourceData(ds.Name, ds);
                     cmbSource.Items.Add(cd);
@@ -302,20 +302,20 @@ namespace Reports
         {
             switch (ProcType)
             {
-                case 2: return 0;
-                case 3: return 1;
-                case 5: return 2;
-                case 6: return 3;
-                case 4: return 4;
-                case 7: return 5;
-                case 8: return 6;
-                case 1: return 7;
-                case 11: return 8;
-                case 12: return 9;
-                case 9: return 10;
-                case 10: return 11;
-                case 13: return 12;
-                case 14: return 13;
+                case pn.ST_LAST: return 0;
+                case pn.ST_FIRST: return 1;
+                case pn.ST_MIN: return 2;
+                case pn.ST_MAX: return 3;
+                case pn.ST_AVERAGE: return 4;
+                case pn.ST_INTEGRAL: return 5;
+                case pn.ST_INTERPOLATION: return 6;
+                case pn.ST_NOW: return 7;
+                case pn.ST_COUNT_ON: return 8;
+                case pn.ST_COUNT_OFF: return 9;
+                case pn.ST_TIME_ON: return 10;
+                case pn.ST_TIME_OFF: return 11;
+                case pn.ST_DIFFERENCE_EXACT: return 12;
+                case pn.ST_DIFFERENCE: return 13;
                 default:
                     return 0;
             }
@@ -394,7 +394,7 @@ namespace Reports
             }
             // For Periodic 1 sources, the argument panel moves to the right column and the
             // processing type appears. The divisor appears only for processing type 7.
-            if (ASource.Periodic == 1)
+            if (ASource.Periodic == pn.ST_PERIODIC)
             {
                 // The Contains checks keep a panel from being added twice. Adding an element that
                 // already has a parent panel would throw.
@@ -407,7 +407,7 @@ namespace Reports
                 if (cmbProcType.SelectedItem != null)
                 {
                     @global.comboProcData cd = cmbProcType.SelectedItem as @global.comboProcData;
-                    if (cd != null && cd.ProcessingType == 7)
+                    if (cd != null && cd.ProcessingType == pn.ST_INTEGRAL)
                     {
                         dpDiv.Visibility = Visibility.Visible;
                     }
@@ -453,7 +453,7 @@ namespace Reports
                 // The divisor is shown only for processing type 7. RefreshProcessing then updates
                 // the argument controls for the new type.
                 Visibility descVisibility = Visibility.Collapsed;
-                if (cd.ProcessingType == 7)
+                if (cd.ProcessingType == pn.ST_INTEGRAL)
                 {
                     descVisibility = Visibility.Visible;
                 }
@@ -704,20 +704,20 @@ namespace Reports
             {
                 switch (cmbArgument.SelectedIndex)
                 {
-                    case 1: t = typeof(DateTime); break;
-                    case 2: t = typeof(byte); break;
+                    case pn.ART_TIMESTAMP: t = typeof(DateTime); break;
+                    case pn.ART_QUALITY: t = typeof(byte); break;
                 }
             }
-            if (editSource.Periodic == 1)
+            if (editSource.Periodic == pn.ST_PERIODIC)
             {
                 switch (editLink.ProcessingType)
                 {
-                    case 9:
-                    case 10:
+                    case pn.ST_TIME_ON:
+                    case pn.ST_TIME_OFF:
                         t = typeof(TimeSpan);
                         break;
-                    case 11:
-                    case 12:
+                    case pn.ST_COUNT_ON:
+                    case pn.ST_COUNT_OFF:
                         t = typeof(int);
                         break;
                 }

@@ -40,7 +40,7 @@ namespace Reports
                 get
                 {
                     string res = "";
-                    if (src.Periodic == 1) { res = lnk.ProcTypeAsStr(); }
+                    if (src.Periodic == common_const.ST_PERIODIC) { res = lnk.ProcTypeAsStr(); }
                     return res;
                 }
             }
