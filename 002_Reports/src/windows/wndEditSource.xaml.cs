@@ -102,24 +102,24 @@ namespace Reports
 				this.btnApply.Content = ssclib.common_var.Lang.StrUpper(ssclib.common_const.phApply);
 				this.tbName.Text = this.editSource.SourceName;
 				this.cmbLayer.SelectedIndex = this.editSource.Layer;
-				this.cmbFilterType.SelectedIndex = (int)this.editSource.Filter;
+				this.cmbFilterType.SelectedIndex = this.editSource.Filter;
 				switch (this.editSource.Periodic)
 				{
-				case 0:
+				case common_const.ST_ON_CHANGE:
 					this.cmbType.SelectedIndex = 1;
 					break;
-				case 1:
+				case common_const.ST_PERIODIC:
 					this.cmbType.SelectedIndex = 0;
 					break;
-				case 2:
+				case common_const.ST_MESSAGES:
 					this.cmbType.SelectedIndex = 2;
 					break;
 				}
 				this.tbBegin.Text = this.editSource.BeginName;
 				this.tbEnd.Text = this.editSource.EndName;
-				this.cmbHideEmpty.SelectedIndex = (int)this.editSource.EmptyRows;
+				this.cmbHideEmpty.SelectedIndex = this.editSource.EmptyRows;
 				this.cmbMsgFilter.SelectedIndex = this.editSource.MsgType;
-				if (this.editSource.Periodic == 1)
+				if (this.editSource.Periodic == common_const.ST_PERIODIC)
 				{
 					this.tbInterval.Text = this.editSource.IntervalName;
 				}
@@ -130,8 +130,8 @@ namespace Reports
 			}
 			else
 			{
-				int num = global.currentReport.Report.DataSources.Count + 1;
-				this.tbName.Text = ssclib.common_var.Lang.Str(ssclib.common_const.phSource) + num;
+				int sourceNumber = global.currentReport.Report.DataSources.Count + 1;
+				this.tbName.Text = ssclib.common_var.Lang.Str(ssclib.common_const.phSource) + sourceNumber;
 				this.tbBegin.Text = this.tbName.Text + "_" + ssclib.common_var.Lang.Str(ssclib.common_const.phStart);
 				this.tbEnd.Text = this.tbName.Text + "_" + ssclib.common_var.Lang.Str(ssclib.common_const.phEnd);
 				this.tbInterval.Text = this.tbName.Text + "_" + ssclib.common_var.Lang.Str(ssclib.common_const.phInterval);
@@ -342,14 +342,14 @@ namespace Reports
 
 		private byte getSourceType()
 		{
-			byte result = 1;
+			byte result = common_const.ST_PERIODIC;
 			switch (this.cmbType.SelectedIndex)
 			{
 			case 1:
-				result = 0;
+				result = common_const.ST_ON_CHANGE;
 				break;
 			case 2:
-				result = 2;
+				result = common_const.ST_MESSAGES;
 				break;
 			}
 			return result;
@@ -413,7 +413,7 @@ namespace Reports
 
 		private bool checkIntervalName()
 		{
-			if (this.getSourceType() == 1 && this.tbInterval.Text.Trim() == "")
+			if (this.getSourceType() == common_const.ST_PERIODIC && this.tbInterval.Text.Trim() == "")
 			{
 				new wndMessageBox(ssclib.common_var.Lang.Str(ssclib.common_const.phEnterAName), ssclib.common_var.Lang.Str(ssclib.common_const.phEnterNameIntervalVariable), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK)
 				{
@@ -427,7 +427,7 @@ namespace Reports
 
 		private bool checkMsgGroup()
 		{
-			if (this.getSourceType() == 2 && this.msgGroupId == long.MinValue)
+			if (this.getSourceType() == common_const.ST_MESSAGES && this.msgGroupId == long.MinValue)
 			{
 				new wndMessageBox(ssclib.common_var.Lang.Str(ssclib.common_const.phSelectGroup), ssclib.common_var.Lang.Str(ssclib.common_const.phNeedSelectMsgGroup), common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK)
 				{
@@ -440,13 +440,13 @@ namespace Reports
 
 		private void doAddSource()
 		{
-			string text = this.tbName.Text.Trim();
-			string text2 = this.tbBegin.Text.Trim();
-			string text3 = this.tbEnd.Text.Trim();
-			string text4 = this.tbInterval.Text.Trim();
-			int num = this.cmbLayer.SelectedIndex;
+			string sourceName = this.tbName.Text.Trim();
+			string beginName = this.tbBegin.Text.Trim();
+			string endName = this.tbEnd.Text.Trim();
+			string intervalName = this.tbInterval.Text.Trim();
+			int layer = this.cmbLayer.SelectedIndex;
 			report currentReport = global.currentReport;
-			StiDataSource stiDataSource = currentReport.FindReportSourceByName(text);
+			StiDataSource stiDataSource = currentReport.FindReportSourceByName(sourceName);
 			byte sourceType = this.getSourceType();
 			if (this.checkSourceName())
 			{
@@ -462,38 +462,38 @@ namespace Reports
 								{
 									if (this.checkMsgGroup())
 									{
-										StiVariable stiVariable = currentReport.FindVariableByName(text2);
-										StiVariable stiVariable2 = currentReport.FindVariableByName(text3);
-										StiVariable stiVariable3 = currentReport.FindVariableByName(text4);
+										StiVariable beginVar = currentReport.FindVariableByName(beginName);
+										StiVariable endVar = currentReport.FindVariableByName(endName);
+										StiVariable intervalVar = currentReport.FindVariableByName(intervalName);
 										DateTime beginDate = DateTime.Now.AddHours(-24.0);
 										DateTime endDate = DateTime.Now;
-										if (stiVariable == null)
+										if (beginVar == null)
 										{
-											StiVariable stiVariable4 = new StiVariable(text2, typeof(DateTime));
-											stiVariable4.AllowUseAsSqlParameter = true;
-											stiVariable4.ValueObject = beginDate;
-											currentReport.Report.Dictionary.Variables.Add(stiVariable4);
+											StiVariable newBeginVar = new StiVariable(beginName, typeof(DateTime));
+											newBeginVar.AllowUseAsSqlParameter = true;
+											newBeginVar.ValueObject = beginDate;
+											currentReport.Report.Dictionary.Variables.Add(newBeginVar);
 										}
-										if (stiVariable2 == null)
+										if (endVar == null)
 										{
-											StiVariable stiVariable5 = new StiVariable(text3, typeof(DateTime));
-											stiVariable5.AllowUseAsSqlParameter = true;
-											stiVariable5.ValueObject = endDate;
-											currentReport.Report.Dictionary.Variables.Add(stiVariable5);
+											StiVariable newEndVar = new StiVariable(endName, typeof(DateTime));
+											newEndVar.AllowUseAsSqlParameter = true;
+											newEndVar.ValueObject = endDate;
+											currentReport.Report.Dictionary.Variables.Add(newEndVar);
 										}
-										if (sourceType == 1 && stiVariable3 == null)
+										if (sourceType == common_const.ST_PERIODIC && intervalVar == null)
 										{
-											StiVariable stiVariable6 = new StiVariable(text4, typeof(long));
-											stiVariable6.AllowUseAsSqlParameter = true;
-											stiVariable6.ValueObject = 60;
-											currentReport.Report.Dictionary.Variables.Add(stiVariable6);
+											StiVariable newIntervalVar = new StiVariable(intervalName, typeof(long));
+											newIntervalVar.AllowUseAsSqlParameter = true;
+											newIntervalVar.ValueObject = 60;
+											currentReport.Report.Dictionary.Variables.Add(newIntervalVar);
 										}
-										int sqlRunFlag = 0;
-										if (sourceType == 2)
+										int msgType = 0;
+										if (sourceType == common_const.ST_MESSAGES)
 										{
-											sqlRunFlag = this.cmbMsgFilter.SelectedIndex;
+											msgType = this.cmbMsgFilter.SelectedIndex;
 										}
-										source source = currentReport.AddSource(text, text2, text3, text4, num, sourceType, this.getCombine(), this.msgGroupId, sqlRunFlag);
+										source source = currentReport.AddSource(sourceName, beginName, endName, intervalName, layer, sourceType, this.getCombine(), this.msgGroupId, msgType);
 										source.EmptyRows = (byte)this.cmbHideEmpty.SelectedIndex;
 										source.Filter = (byte)this.cmbFilterType.SelectedIndex;
 										if (this.filterVar != null)
@@ -504,12 +504,12 @@ namespace Reports
 										{
 											source.FilterVarID = -1L;
 										}
-										source.SourceData = new System.Data.DataSet(text);
-										source.SourceTable = new System.Data.DataTable(text);
+										source.SourceData = new System.Data.DataSet(sourceName);
+										source.SourceTable = new System.Data.DataTable(sourceName);
 										System.Data.DataColumn dataColumn = new System.Data.DataColumn(ssclib.common_var.Lang.Str(ssclib.common_const.phTimestamp), Type.GetType("System.DateTime"));
 										dataColumn.ExtendedProperties.Add("linkCode", "colTimestamp");
 										source.SourceTable.Columns.Add(dataColumn);
-										if (sourceType == 2)
+										if (sourceType == common_const.ST_MESSAGES)
 										{
 											dataColumn = new System.Data.DataColumn(ssclib.common_var.Lang.Str(ssclib.common_const.phGroupID), Type.GetType("System.Int32"));
 											dataColumn.ExtendedProperties.Add("linkCode", "colMsgGroupId");
@@ -564,10 +564,10 @@ namespace Reports
 
 		private void doEditSource()
 		{
-			string text = this.tbName.Text.Trim();
-			string text2 = this.tbBegin.Text.Trim();
-			string text3 = this.tbEnd.Text.Trim();
-			string text4 = this.tbInterval.Text.Trim();
+			string sourceName = this.tbName.Text.Trim();
+			string beginName = this.tbBegin.Text.Trim();
+			string endName = this.tbEnd.Text.Trim();
+			string intervalName = this.tbInterval.Text.Trim();
 			report currentReport = global.currentReport;
 			byte sourceType = this.getSourceType();
 			if (this.checkSourceName())
@@ -584,44 +584,44 @@ namespace Reports
 								{
 									if (this.editSource != null)
 									{
-										StiVariable stiVariable = currentReport.FindVariableByName(text2);
-										StiVariable stiVariable2 = currentReport.FindVariableByName(text3);
-										StiVariable stiVariable3 = currentReport.FindVariableByName(text4);
+										StiVariable beginVar = currentReport.FindVariableByName(beginName);
+										StiVariable endVar = currentReport.FindVariableByName(endName);
+										StiVariable intervalVar = currentReport.FindVariableByName(intervalName);
 										DateTime beginDate = DateTime.Now.AddHours(-24.0);
 										DateTime endDate = DateTime.Now;
-										if (stiVariable == null)
+										if (beginVar == null)
 										{
-											StiVariable stiVariable4 = new StiVariable(text2, typeof(DateTime));
-											stiVariable4.AllowUseAsSqlParameter = true;
-											stiVariable4.ValueObject = beginDate;
-											currentReport.Report.Dictionary.Variables.Add(stiVariable4);
+											StiVariable newBeginVar = new StiVariable(beginName, typeof(DateTime));
+											newBeginVar.AllowUseAsSqlParameter = true;
+											newBeginVar.ValueObject = beginDate;
+											currentReport.Report.Dictionary.Variables.Add(newBeginVar);
 										}
-										if (stiVariable2 == null)
+										if (endVar == null)
 										{
-											StiVariable stiVariable5 = new StiVariable(text3, typeof(DateTime));
-											stiVariable5.AllowUseAsSqlParameter = true;
-											stiVariable5.ValueObject = endDate;
-											currentReport.Report.Dictionary.Variables.Add(stiVariable5);
+											StiVariable newEndVar = new StiVariable(endName, typeof(DateTime));
+											newEndVar.AllowUseAsSqlParameter = true;
+											newEndVar.ValueObject = endDate;
+											currentReport.Report.Dictionary.Variables.Add(newEndVar);
 										}
-										if (sourceType == 1 && stiVariable3 == null)
+										if (sourceType == common_const.ST_PERIODIC && intervalVar == null)
 										{
-											StiVariable stiVariable6 = new StiVariable(text4, typeof(long));
-											stiVariable6.AllowUseAsSqlParameter = true;
-											stiVariable6.ValueObject = 60;
-											currentReport.Report.Dictionary.Variables.Add(stiVariable6);
+											StiVariable newIntervalVar = new StiVariable(intervalName, typeof(long));
+											newIntervalVar.AllowUseAsSqlParameter = true;
+											newIntervalVar.ValueObject = 60;
+											currentReport.Report.Dictionary.Variables.Add(newIntervalVar);
 										}
-										this.editSource.BeginName = text2;
-										this.editSource.EndName = text3;
-										if (sourceType == 1)
+										this.editSource.BeginName = beginName;
+										this.editSource.EndName = endName;
+										if (sourceType == common_const.ST_PERIODIC)
 										{
-											this.editSource.IntervalName = text4;
+											this.editSource.IntervalName = intervalName;
 										}
-										if (sourceType == 2)
+										if (sourceType == common_const.ST_MESSAGES)
 										{
 											this.editSource.MsgGroupID = this.msgGroupId;
 											this.editSource.MsgType = this.cmbMsgFilter.SelectedIndex;
 										}
-										this.editSource.Rename(text);
+										this.editSource.Rename(sourceName);
 										this.editSource.Periodic = sourceType;
 										this.editSource.Layer = this.cmbLayer.SelectedIndex;
 										this.editSource.Combine = this.getCombine();

@@ -66,8 +66,8 @@ namespace Reports
 
     private void btnSave_Click(object sender, RoutedEventArgs e)
     {
-      var str = this.tbReportName.Text.Trim();
-      if (str == "")
+      var reportName = this.tbReportName.Text.Trim();
+      if (reportName == "")
       {
         var _wnd = new wndMessageBox(common_var.Lang.Str(common_const.phEnterAName), common_var.Lang.Str(common_const.phFirstEnterReportName) + ".", common_const.mbIconType.mbiWarning, common_const.mbButtonsType.mbbOK);
         _wnd.Owner = this;
@@ -76,24 +76,24 @@ namespace Reports
       }
       else
       {
-        bool flag = false;
+        bool exists = false;
         for (int index = 0; index < this.lvReports.Items.Count; ++index)
         {
-          if (string.Compare(((wndSaveAs.lvItemSaveAs)this.lvReports.Items[index]).name, str, true) == 0)
+          if (string.Compare(((wndSaveAs.lvItemSaveAs)this.lvReports.Items[index]).name, reportName, true) == 0)
           {
-            flag = true;
+            exists = true;
             break;
           }
         }
-        if (flag)
+        if (exists)
         {
-          wndMessageBox wndMessageBox = new wndMessageBox(common_var.Lang.Str(common_const.phReplace) + "?", common_var.Lang.Str(common_const.phReportAlreadyExistsReplace), common_const.mbIconType.mbiQuestion, common_const.mbButtonsType.mbbYesNo);
-          wndMessageBox.Owner = this;
-          wndMessageBox.ShowDialog();
-          if (wndMessageBox.result != mbResultType.mbrYes)
+          wndMessageBox msgBox = new wndMessageBox(common_var.Lang.Str(common_const.phReplace) + "?", common_var.Lang.Str(common_const.phReportAlreadyExistsReplace), common_const.mbIconType.mbiQuestion, common_const.mbButtonsType.mbbYesNo);
+          msgBox.Owner = this;
+          msgBox.ShowDialog();
+          if (msgBox.result != mbResultType.mbrYes)
             return;
         }
-        if (!global.currentReport.SaveAs(str))
+        if (!global.currentReport.SaveAs(reportName))
           return;
         this.Close();
       }
@@ -104,7 +104,7 @@ namespace Reports
       FrameworkElement frameworkElement = e.OriginalSource as FrameworkElement;
       if (!(frameworkElement.DataContext is wndSaveAs.lvItemSaveAs))
         return;
-      this.btnSave_Click(sender, (RoutedEventArgs)null);
+      this.btnSave_Click(sender, null);
     }
 
     private void lvReports_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -102,7 +102,7 @@ namespace Reports
     {
       public void OnPropertyChanged(string propertyName)
       {
-        this.PropertyChanged((object)this, new PropertyChangedEventArgs(propertyName));
+        this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
       }
 
       public event PropertyChangedEventHandler PropertyChanged = ((sender, e) => { });

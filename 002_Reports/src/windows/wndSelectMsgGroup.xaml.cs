@@ -41,7 +41,7 @@ namespace Reports
         var tvItem = tree.SelectedItem as treeViewItem;
         if (tvItem != null)
         {
-          this.groupId = (int)tvItem.id;
+          this.groupId = tvItem.id;
           this.groupName = tvItem.name;
           this.groupTag = (int)tvItem.tag;
         }

@@ -14,26 +14,26 @@ namespace Reports
       this.src = src;
       this.num = num;
       this.sourceName = src.SourceName;
-      string str1 = "---";
+      string typeText = "---";
       switch (src.Periodic)
       {
-        case 1:
-          str1 = common_var.Lang.StrLower(common_const.phPeriodic);
+        case common_const.ST_PERIODIC:
+          typeText = common_var.Lang.StrLower(common_const.phPeriodic);
           break;
-        case 2:
-          str1 = common_var.Lang.StrLower(common_const.phMessages);
+        case common_const.ST_MESSAGES:
+          typeText = common_var.Lang.StrLower(common_const.phMessages);
           break;
-        case 0:
-          str1 = common_var.Lang.StrLower(common_const.phByChange);
+        case common_const.ST_ON_CHANGE:
+          typeText = common_var.Lang.StrLower(common_const.phByChange);
           break;
       }
-      string str2 = "";
-      if (src.Periodic == 1)
-        str2 = src.IntervalName;
-      this.typeName = str1;
+      string intervalText = "";
+      if (src.Periodic == common_const.ST_PERIODIC)
+        intervalText = src.IntervalName;
+      this.typeName = typeText;
       this.varBeginName = src.BeginName;
       this.varEndName = src.EndName;
-      this.varIntervalName = str2;
+      this.varIntervalName = intervalText;
     }
 
     public source src { get; set; }
@@ -117,15 +117,15 @@ namespace Reports
     {
       if (this.lvSources.SelectedItems.Count == 0)
         return;
-      string str = common_var.Lang.Str(common_const.phDeleteSourcesConfirm);
+      string question = common_var.Lang.Str(common_const.phDeleteSourcesConfirm);
       if (this.lvSources.SelectedItems.Count == 1)
       {
-        str = str + common_var.Lang.Str(common_const.phWantDeleteSource) + " \"%src_name%\"?";
+        question = question + common_var.Lang.Str(common_const.phWantDeleteSource) + " \"%src_name%\"?";
         var lvItem = (lvItemSource)this.lvSources.SelectedItems[0];
         if (lvItem.src != null)
-          str = str.Replace("%src_name%", lvItem.src.SourceName);
+          question = question.Replace("%src_name%", lvItem.src.SourceName);
       }
-      var _wnd = new wndMessageBox(common_var.Lang.Str(common_const.phDelete) + "?", str, common_const.mbIconType.mbiQuestion, common_const.mbButtonsType.mbbYesNo);
+      var _wnd = new wndMessageBox(common_var.Lang.Str(common_const.phDelete) + "?", question, common_const.mbIconType.mbiQuestion, common_const.mbButtonsType.mbbYesNo);
       _wnd.Owner = this;
       _wnd.ShowDialog();
       if (_wnd.result == mbResultType.mbrYes)

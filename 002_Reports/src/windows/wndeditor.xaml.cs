@@ -169,15 +169,15 @@ namespace Reports
             if (items.Length == 0) return;
 
             Point screenPos = this.PointFromScreen(new Point(0, 0));
-            Point mainScreenPos = cmVariables.PointToScreen(new Point(0, 0));
-            Point mainScreenPos2 = tvVariables.PointToScreen(new Point(tvVariables.ActualWidth, 0));
-            Point mainScreenPos3 = global.coordByDpi(this, mainScreenPos2.X, mainScreenPos.Y);
+            Point menuScreenPos = cmVariables.PointToScreen(new Point(0, 0));
+            Point treeScreenPos = tvVariables.PointToScreen(new Point(tvVariables.ActualWidth, 0));
+            Point dialogPos = global.coordByDpi(this, treeScreenPos.X, menuScreenPos.Y);
 
             if (items.Length == 1)
             {
                 wndAddVariable wnd = new wndAddVariable((ssclib.variable)items[0].tag, wndAddVariable.varActionType.vatAddVar);
                 wnd.Owner = this;
-                wnd.setCoord(mainScreenPos3.X, mainScreenPos3.Y, -screenPos.X, -screenPos.Y, this.ActualHeight);
+                wnd.setCoord(dialogPos.X, dialogPos.Y, -screenPos.X, -screenPos.Y, this.ActualHeight);
                 wnd.ShowDialog();
 
                 return;
@@ -186,7 +186,7 @@ namespace Reports
             wndMessageBox wndQuestion = new wndMessageBox(common_var.Lang.Str(phAddMultipleVariables), common_var.Lang.Str(phWouldAddVariablesToReport),
                                                           mbIconType.mbiInfo, mbButtonsType.mbbYesNo);
             wndQuestion.Owner = this;
-            wndQuestion.setCoord(mainScreenPos3.X, mainScreenPos3.Y, -screenPos.X, -screenPos.Y, this.ActualHeight);
+            wndQuestion.setCoord(dialogPos.X, dialogPos.Y, -screenPos.X, -screenPos.Y, this.ActualHeight);
             wndQuestion.ShowDialog();
 
             if (wndQuestion.result != mbResultType.mbrYes) return;
@@ -213,10 +213,10 @@ namespace Reports
                 wnd.Owner = this;
 
                 Point screenPos = this.PointFromScreen(new Point(0, 0));
-                Point mainScreenPos = cmVariables.PointToScreen(new Point(0, 0));
-                Point mainScreenPos2 = tvVariables.PointToScreen(new Point(tvVariables.ActualWidth, 0));
-                Point mainScreenPos3 = global.coordByDpi(this, mainScreenPos2.X, mainScreenPos.Y);
-                wnd.setCoord(mainScreenPos3.X, mainScreenPos3.Y, -screenPos.X, -screenPos.Y, this.ActualHeight);
+                Point menuScreenPos = cmVariables.PointToScreen(new Point(0, 0));
+                Point treeScreenPos = tvVariables.PointToScreen(new Point(tvVariables.ActualWidth, 0));
+                Point dialogPos = global.coordByDpi(this, treeScreenPos.X, menuScreenPos.Y);
+                wnd.setCoord(dialogPos.X, dialogPos.Y, -screenPos.X, -screenPos.Y, this.ActualHeight);
                 wnd.ShowDialog();
 
                 return;
@@ -233,10 +233,10 @@ namespace Reports
             wnd.Owner = this;
 
             Point screenPos = this.PointFromScreen(new Point(0, 0));
-            Point mainScreenPos = cmVariables.PointToScreen(new Point(0, 0));
-            Point mainScreenPos2 = tvVariables.PointToScreen(new Point(tvVariables.ActualWidth, 0));
-            Point mainScreenPos3 = global.coordByDpi(this, mainScreenPos2.X, mainScreenPos.Y);
-            wnd.setCoord(mainScreenPos3.X, mainScreenPos3.Y, -screenPos.X, -screenPos.Y, this.ActualHeight);
+            Point menuScreenPos = cmVariables.PointToScreen(new Point(0, 0));
+            Point treeScreenPos = tvVariables.PointToScreen(new Point(tvVariables.ActualWidth, 0));
+            Point dialogPos = global.coordByDpi(this, treeScreenPos.X, menuScreenPos.Y);
+            wnd.setCoord(dialogPos.X, dialogPos.Y, -screenPos.X, -screenPos.Y, this.ActualHeight);
             wnd.ShowDialog();
         }
 
@@ -250,10 +250,10 @@ namespace Reports
             wnd.Owner = this;
 
             Point screenPos = this.PointFromScreen(new Point(0, 0));
-            Point mainScreenPos = cmVariables.PointToScreen(new Point(0, 0));
-            Point mainScreenPos2 = tvVariables.PointToScreen(new Point(tvVariables.ActualWidth, 0));
-            Point mainScreenPos3 = global.coordByDpi(this, mainScreenPos2.X, mainScreenPos.Y);
-            wnd.setCoord(mainScreenPos3.X, mainScreenPos3.Y, -screenPos.X, -screenPos.Y, this.ActualHeight);
+            Point menuScreenPos = cmVariables.PointToScreen(new Point(0, 0));
+            Point treeScreenPos = tvVariables.PointToScreen(new Point(tvVariables.ActualWidth, 0));
+            Point dialogPos = global.coordByDpi(this, treeScreenPos.X, menuScreenPos.Y);
+            wnd.setCoord(dialogPos.X, dialogPos.Y, -screenPos.X, -screenPos.Y, this.ActualHeight);
             wnd.ShowDialog();            
         }
 
@@ -316,7 +316,7 @@ namespace Reports
 
         private void miSaveReport_Click(object sender, RoutedEventArgs e)
         {
-            int res = global.currentReport.Save();
+            global.currentReport.Save();
         }
 
         private void miLinks_Click(object sender, RoutedEventArgs e)
