@@ -709,12 +709,12 @@ namespace Reports
 
 		private void btnFilterVar_Click(object sender, RoutedEventArgs e)
 		{
-			wndSelectVar wndSelectVar = new wndSelectVar();
-			wndSelectVar.Owner = this;
-			wndSelectVar.ShowDialog();
-			if (wndSelectVar.selectedVar != null)
+			wndSelectVar varWindow = new wndSelectVar();
+			varWindow.Owner = this;
+			varWindow.ShowDialog();
+			if (varWindow.selectedVar != null)
 			{
-				this.filterVar = wndSelectVar.selectedVar;
+				this.filterVar = varWindow.selectedVar;
 				this.tbFilterVar.Text = this.filterVar.Name;
 			}
 		}
@@ -738,13 +738,13 @@ namespace Reports
 
 		private void btndpMsgGroup_Click(object sender, RoutedEventArgs e)
 		{
-			wndSelectMsgGroup wndSelectMsgGroup = new wndSelectMsgGroup();
-			wndSelectMsgGroup.Owner = this;
-			wndSelectMsgGroup.ShowDialog();
-			if (wndSelectMsgGroup.groupId != long.MinValue)
+			wndSelectMsgGroup groupWindow = new wndSelectMsgGroup();
+			groupWindow.Owner = this;
+			groupWindow.ShowDialog();
+			if (groupWindow.groupId != long.MinValue)
 			{
-				this.msgGroupId = wndSelectMsgGroup.groupId;
-				this.msgGroupName = wndSelectMsgGroup.groupName;
+				this.msgGroupId = groupWindow.groupId;
+				this.msgGroupName = groupWindow.groupName;
 				this.tbdpMsgGroup.Text = this.msgGroupName;
 			}
 		}

@@ -45,8 +45,8 @@ namespace Reports
         {
           foreach (FileInfo fileInfo in directoryInfo.GetFiles("*.rin"))
           {
-            wndSaveAs.lvItemSaveAs lvItemSaveAs = new wndSaveAs.lvItemSaveAs(System.IO.Path.GetFileNameWithoutExtension(fileInfo.Name), fileInfo.CreationTime);
-            this.lvReports.Items.Add(lvItemSaveAs);
+            wndSaveAs.lvItemSaveAs item = new wndSaveAs.lvItemSaveAs(System.IO.Path.GetFileNameWithoutExtension(fileInfo.Name), fileInfo.CreationTime);
+            this.lvReports.Items.Add(item);
           }
         }
         else

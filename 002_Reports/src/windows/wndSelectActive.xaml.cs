@@ -49,8 +49,8 @@ namespace Reports
         var link = this.editSource.FindLinkByColumnName(col.Name);
         if (link != null)
         {
-          var lvItemSelectActive = new wndSelectActive.lvItemSelectActive(num, col, link);
-          this.lvColumns.Items.Add(lvItemSelectActive);
+          var item = new wndSelectActive.lvItemSelectActive(num, col, link);
+          this.lvColumns.Items.Add(item);
           ++num;
         }
       }
@@ -60,12 +60,12 @@ namespace Reports
     {
       for (int index = 0; index < this.lvColumns.Items.Count; ++index)
       {
-        var lvItemSelectActive = (wndSelectActive.lvItemSelectActive)this.lvColumns.Items[index];
-        var lnk = lvItemSelectActive.lnk;
+        var item = (wndSelectActive.lvItemSelectActive)this.lvColumns.Items[index];
+        var lnk = item.lnk;
         if (lnk != null)
         {
           lnk.Active = false;
-          lvItemSelectActive.OnPropertyChanged("active");
+          item.OnPropertyChanged("active");
         }
       }
     }
@@ -74,26 +74,26 @@ namespace Reports
     {
       for (int index = 0; index < this.lvColumns.Items.Count; ++index)
       {
-        var lvItemSelectActive = (wndSelectActive.lvItemSelectActive)this.lvColumns.Items[index];
-        var lnk = lvItemSelectActive.lnk;
+        var item = (wndSelectActive.lvItemSelectActive)this.lvColumns.Items[index];
+        var lnk = item.lnk;
         if (lnk != null)
         {
           lnk.Active = true;
-          lvItemSelectActive.OnPropertyChanged("active");
+          item.OnPropertyChanged("active");
         }
       }
     }
 
     private void lvColumns_MouseDoubleClick(object sender, MouseButtonEventArgs e)
     {
-      var lvItemSelectActive = (e.OriginalSource as FrameworkElement).DataContext as wndSelectActive.lvItemSelectActive;
-      if (lvItemSelectActive != null)
+      var item = (e.OriginalSource as FrameworkElement).DataContext as wndSelectActive.lvItemSelectActive;
+      if (item != null)
       {
-        var lnk = lvItemSelectActive.lnk;
+        var lnk = item.lnk;
         if (lnk != null)
         {
           lnk.Active = !lnk.Active;
-          lvItemSelectActive.OnPropertyChanged("active");
+          item.OnPropertyChanged("active");
         }
       }
     }
